@@ -1,0 +1,30 @@
+using Android.App;
+using Android.OS;
+using AndroidX.Fragment.App;
+using VellaTec.AndroidApp.Dialogs;
+using VellaTec.Client;
+using System;
+
+namespace VellaTec.AndroidApp.Fragments
+{
+    /// <summary>
+    /// Dialog fragment for a LayerMapDialog; the premium flag is passed through, and setAction
+    /// takes no value.
+    /// </summary>
+    public class LayerMapPickerFragment : DialogFragment
+    {
+        public static readonly string TAG = "LayerMapPickerFragment";
+        private bool isPremium;
+        private Action setAction;
+        public LayerMapPickerFragment(bool isPremium, Action setAction)
+        {
+            this.isPremium = isPremium;
+            this.setAction = setAction;
+        }
+
+        public override Dialog OnCreateDialog(Bundle savedInstanceState)
+        {
+            return new LayerMapDialog(Activity, setAction, isPremium);
+        }
+    }
+}

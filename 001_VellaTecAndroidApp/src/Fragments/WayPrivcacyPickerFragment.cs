@@ -1,0 +1,35 @@
+using Android.App;
+using Android.OS;
+using AndroidX.Fragment.App;
+using VellaTec.AndroidApp.Dialogs;
+using VellaTec.Client;
+using VellaTec.Client.Application.Model;
+using System;
+
+namespace VellaTec.AndroidApp.Fragments
+{
+    /// <summary>
+    /// Dialog fragment for privacy distances, given as a pair ordered (departure, arrival).
+    /// </summary>
+    public class WayPrivcacyPickerFragment : DialogFragment
+    {
+        public static readonly string TAG = "WayPrivcacyPickerFragment";
+        /// <summary>
+        /// Item1 is the departure distance and Item2 the arrival distance, the order
+        /// WayDetailsFragment uses for both reading and writing.
+        /// </summary>
+        private readonly ValueTuple<int, int> privacyDistances;
+        private readonly Action<ValueTuple<int, int>> setAction;
+
+        public WayPrivcacyPickerFragment(ValueTuple<int, int> privacyDistances, Action<ValueTuple<int, int>> setAction)
+        {
+            this.privacyDistances = privacyDistances;
+            this.setAction = setAction;
+        }
+
+        public override Dialog OnCreateDialog(Bundle savedInstanceState)
+        {
+            return new WayPrivcacyDialog(Activity, privacyDistances, setAction);
+        }
+    }
+}

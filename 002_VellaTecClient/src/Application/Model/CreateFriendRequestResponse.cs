@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class CreateFriendRequestResponse : ResponseBase
+    {
+        public string RequestToken { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class DeleteTokenExchangeResponse : ResponseBase
+    {
+    }
+}

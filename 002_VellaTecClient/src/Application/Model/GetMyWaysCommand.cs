@@ -1,0 +1,14 @@
+using MediatR;
+
+namespace VellaTec.Client.Application.Model
+{
+    /// <summary>
+    /// Takes no parameters.
+    /// </summary>
+    public class GetMyWaysCommand : IRequest<MyWaysResponse>
+    {
+        public GetMyWaysCommand()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class GetNotificationSettingsResponse : ResponseBase
+    {
+        public UserNotificationSettings NotificationSettings { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class GetPositionResponse : ResponseBase
+    {
+        public GeoCoordinate Position { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VellaTec.Client.Application.Model
+{
+    /// <summary>
+    /// The reply is itself a list of Strava activities.
+    /// </summary>
+    public class ListStravaActivitiesResponse : ListResponseBase<StravaActivity>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class PlacePreference
+    {
+        public PlaceSummary Place { get; set; }
+        public bool IsManuallyEntered { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Application.Model
+{
+    public class RegisterDeviceResponse : ResponseBase
+    {
+        public string RegistrationId { get; set; }
+    }
+}
