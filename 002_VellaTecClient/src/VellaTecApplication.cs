@@ -6,13 +6,11 @@ using VellaTec.Client.Infrastructure.DependencyModules;
 using Microsoft.Extensions.Options;
 using VellaTec.Client.Application.Model;
 using VellaTec.Client.Services;
-using VellaTec.Client.Views.Helpers;
 using Microsoft.Extensions.DependencyInjection;
 using FluentValidation;
 using System;
 using System.Linq;
 using Autofac.Extensions.DependencyInjection;
-using VellaTec.Client.Entities;
 
 namespace VellaTec.Client
 {

@@ -233,7 +233,7 @@ namespace VellaTec.AndroidApp.Activities
             {
                 new RecurrencePickerFragment(cronDailyExpression.CronExpressionToDays(), (recurrenceDays) =>
                 {
-                    cronDailyExpression = time.ToCronExpression(dayConstraints: true, recurrenceDays);
+                    cronDailyExpression = time.ToCronExpression(isRecurrent: true, recurrenceDays);
                     cronDailyNotif.Text = time.DisplayWayDate(this, dayLabel: true, recurrenceDays, CurrentCulture);
                 }, CurrentCulture).Show(SupportFragmentManager, RecurrencePickerFragment.TAG);                
             }, CurrentCulture).Show(SupportFragmentManager, TimePickerFragment.TAG);

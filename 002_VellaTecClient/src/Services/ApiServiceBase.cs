@@ -34,7 +34,7 @@ namespace VellaTec.Client.Services
         /// Offline, a cached copy under cacheKey is returned with an OFFLINE_MODE notice; without a
         /// cache the call fails with NO_INTERNET_ACCESS and sends nothing.
         /// </summary>
-        protected async Task<TResponse> SendAsync<TResponse>(HttpMethod method, string relativePath, object body = null, string cacheKey = null, bool needToken = true) where TResponse : IResponse, new()
+        protected async Task<TResponse> SendAsync<TResponse>(HttpMethod method, string relativePath, object body = null, string cacheKey = null, bool withAccessToken = true) where TResponse : IResponse, new()
         {
             if (!connectivityService.HasNetworkAccess())
             {
@@ -52,8 +52,8 @@ namespace VellaTec.Client.Services
             }
 
             AccountToken token = null;
-            // needToken false skips the header entirely even when a token is stored.
-            if (needToken == true)
+            // withAccessToken false skips the header entirely even when a token is stored.
+            if (withAccessToken == true)
             {
                 token = await GetTokenAsync();
             }
@@ -155,7 +155,7 @@ namespace VellaTec.Client.Services
 
             var request = new HttpRequestMessage(HttpMethod.Get, new Uri(baseUri, relativePath));
 
-            // Always asks for the token, unlike SendAsync with needToken.
+            // Always asks for the token, unlike SendAsync with withAccessToken.
             AccountToken token = await GetTokenAsync();
             if (token != null)
             {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using VellaTec.Client.Application.Services;
 using VellaTec.Client.Application.Model;
 using System;
 

@@ -16,6 +16,7 @@ namespace VellaTec.Client.Application.Validators
             // script.
             RuleFor(command => command.WayName)
                 .NotEmpty()
+                    .WithErrorCode(ErrorCode.WAY_NAME_REQUIRED.ToString())
                 .Length(3, 25)
                     .WithErrorCode(ErrorCode.WAY_NAME_REQUIRED.ToString())
                 .Matches(@"\p{L}")

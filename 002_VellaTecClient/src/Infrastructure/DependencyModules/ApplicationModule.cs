@@ -7,7 +7,7 @@ namespace VellaTec.Client.Infrastructure.DependencyModules
     /// <summary>
     /// Dependency injection module that registers application services.
     /// </summary>
-    public class ApplicationModule : Module
+    public class ApplicationModule : Autofac.Module
     {
         private readonly Assembly appAssembly;
         public ApplicationModule(Assembly appAssembly)

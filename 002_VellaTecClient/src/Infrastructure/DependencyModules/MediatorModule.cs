@@ -12,7 +12,7 @@ namespace VellaTec.Client.Infrastructure.DependencyModules
     /// Registers MediatR, every request handler and validator, and the validation pipeline
     /// behavior.
     /// </summary>
-    public class MediatorModule : Module
+    public class MediatorModule : Autofac.Module
     {
         protected override void Load(ContainerBuilder builder)
         {

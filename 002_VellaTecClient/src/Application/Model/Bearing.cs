@@ -1,0 +1,10 @@
+namespace VellaTec.Client.Application.Model
+{
+    /// <summary>
+    /// Values are degrees clockwise from north.
+    /// </summary>
+    public enum Bearing
+    {
+        West = 270
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Application.Model
+{
+    public enum MobilePlatform
+    {
+        Android
+    }
+}

@@ -1,0 +1,8 @@
+namespace VellaTec.Client.Application.Model
+{
+    public enum TemperatureUnit
+    {
+        Celsius,
+        Fahrenheit
+    }
+}

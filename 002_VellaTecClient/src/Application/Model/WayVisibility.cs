@@ -1,0 +1,9 @@
+namespace VellaTec.Client.Application.Model
+{
+    public enum WayVisibility
+    {
+        Private,
+        Friends,
+        Public
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaTec.Client.Services
+{
+    public interface IConnectivityService : IService
+    {
+        bool HasNetworkAccess();
+    }
+}

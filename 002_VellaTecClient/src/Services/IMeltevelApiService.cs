@@ -1,0 +1,6 @@
+namespace VellaTec.Client.Services
+{
+    public interface IMeltevelApiService : IService
+    {
+    }
+}
