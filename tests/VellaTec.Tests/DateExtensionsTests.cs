@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using VellaTec.Client.Extensions;
+using Xunit;
+
+namespace VellaTec.Tests
+{
+    public class DateExtensionsTests
+    {
+        [Fact]
+        public void OneOffCronExpressionReadsBackTheSameLocalTime()
+        {
+            var date = new DateTime(DateTime.Now.Year, 6, 15, 14, 5, 0, DateTimeKind.Local);
+
+            var cron = date.ToCronExpression();
+
+            Assert.EndsWith(" *", cron);
+            Assert.Empty(cron.CronExpressionToDays());
+            Assert.Equal(date, cron.CronExpressionToDate(false));
+        }
+
+        [Fact]
+        public void RecurrentCronExpressionKeepsDaysAndTime()
+        {
+            var date = DateTime.Today.AddHours(12).AddMinutes(30);
+
+            var cron = date.ToCronExpression(true, new List<int> { 1, 3, 5 });
+
+            Assert.Equal(new List<int> { 1, 3, 5 }, cron.CronExpressionToDays());
+            Assert.Equal(date, cron.CronExpressionToDate(true));
+        }
+    }
+}
