@@ -19,7 +19,6 @@ using Android.Widget;
 using Com.Syncfusion.Charts;
 using VellaTec.AndroidApp.Extensions;
 using VellaTec.AndroidApp.Fragments;
-using VellaTec.AndroidApp.Resources;
 using VellaTec.AndroidApp.Views;
 using VellaTec.Client;
 using VellaTec.Client.Application.Model;

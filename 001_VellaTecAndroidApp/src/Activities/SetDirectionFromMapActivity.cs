@@ -19,7 +19,6 @@ using VellaTec.AndroidApp.Extensions;
 using VellaTec.AndroidApp.Fragments;
 using VellaTec.Client;
 using VellaTec.Client.Application.Model;
-using VellaTec.Common;
 using Google.Android.Material.FloatingActionButton;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;

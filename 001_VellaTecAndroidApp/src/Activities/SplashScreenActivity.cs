@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using AndroidX.AppCompat.App;
 using VellaTec.AndroidApp.Activities;
-using VellaTec.AndroidApp.Resources;
 using VellaTec.Client;
 using VellaTec.Client.Application.Model;
 using System;

@@ -3,7 +3,6 @@ using Android.OS;
 using AndroidX.Fragment.App;
 using System;
 using Android.Widget;
-using VellaTec.Client.Helpers;
 using VellaTec.Client;
 
 namespace VellaTec.AndroidApp.Fragments
@@ -28,5 +27,16 @@ namespace VellaTec.AndroidApp.Fragments
             timeSelectedHandler = onTimeSelected;
         }
 
+        // The picker's month is 0-based.
+        public override Dialog OnCreateDialog(Bundle savedInstanceState)
+        {
+            return new DatePickerDialog(Activity, this, currentValue.Year, currentValue.Month - 1, currentValue.Day);
+        }
+
+        // The time of day of currentValue is kept.
+        public void OnDateSet(DatePicker view, int year, int month, int dayOfMonth)
+        {
+            timeSelectedHandler(new DateTime(year, month + 1, dayOfMonth, currentValue.Hour, currentValue.Minute, 0));
+        }
     }
 }

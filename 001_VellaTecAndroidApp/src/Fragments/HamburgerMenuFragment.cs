@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Views;
 using Microsoft.AppCenter.Analytics;
 using Google.Android.Material.Navigation;
-using VellaTec.Client.Helpers;
 using VellaTec.Client.Application.Model;
 using System;
 using VellaTec.AndroidApp.Activities;

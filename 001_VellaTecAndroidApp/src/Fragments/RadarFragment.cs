@@ -23,12 +23,9 @@ using Newtonsoft.Json;
 using MediatR;
 
 using VellaTec.Client.Application;
-using VellaTec.Client.Application.Mobile;
-using VellaTec.Client.Application.Messaging.Queries.Weather;
 using VellaTec.Client.Application.Model;
 
 using VellaTec.AndroidApp.Extensions;
-using VellaTec.AndroidApp.BottomSheets;
 using VellaTec.AndroidApp.Activities;
 using VellaTec.AndroidApp.Controls;
 

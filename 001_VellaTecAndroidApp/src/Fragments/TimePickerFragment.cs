@@ -16,7 +16,6 @@ using MediatR;
 
 using VellaTec.AndroidApp.Extensions;
 using VellaTec.AndroidApp.Adapters;
-using VellaTec.Client.Application.Mobile;
 using System.Globalization;
 
 using DialogFragment = AndroidX.Fragment.App.DialogFragment;
@@ -58,5 +57,16 @@ namespace VellaTec.AndroidApp.Fragments
 
         #endregion
 
+        // A culture whose short time shows AM/PM gets the 12-hour picker.
+        public override Dialog OnCreateDialog(Bundle savedInstanceState)
+        {
+            return new TimePickerDialog(Activity, this, currentValue.Hour, currentValue.Minute, !cultureInfo.DateTimeFormat.ShortTimePattern.Contains("tt"));
+        }
+
+        // The date part of currentValue is kept.
+        public void OnTimeSet(TimePicker view, int hourOfDay, int minute)
+        {
+            timeSelectedHandler(new DateTime(currentValue.Year, currentValue.Month, currentValue.Day, hourOfDay, minute, 0));
+        }
     }
 }

@@ -7,7 +7,6 @@ using VellaTec.Client.Application.Model;
 using AndroidX.Fragment.App;
 using System;
 using System.Collections.Generic;
-using VellaTec.Client.Application.Model.Strava;
 using VellaTec.Client.Extensions;
 using VellaTec.AndroidApp.Extensions;
 using MediatR;
