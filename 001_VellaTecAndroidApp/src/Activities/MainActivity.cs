@@ -16,17 +16,34 @@ namespace VellaTec.AndroidApp.Activities
     [Activity(ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : ActivityBase
     {
+        private DrawerLayout drawerLayout;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             Analytics.TrackEvent("Load MainActivity");
             SetContentView(Resource.Layout.activity_main);
 
-            var drawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
+            drawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
             FindViewById<Button>(Resource.Id.btn_menu).Click += (sender, e) => drawerLayout.OpenDrawer((int)GravityFlags.Start);
 
             FindViewById<TabLayout>(Resource.Id.main_tabs).TabSelected += (sender, e) => ShowPage(e.Tab.Position);
             ShowPage(0);
+        }
+
+        /// <summary>
+        /// Back closes the open side menu before it leaves the app.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            if (drawerLayout.IsDrawerOpen((int)GravityFlags.Start))
+            {
+                drawerLayout.CloseDrawer((int)GravityFlags.Start);
+            }
+            else
+            {
+                base.OnBackPressed();
+            }
         }
 
         /// <summary>

@@ -14,8 +14,9 @@ namespace VellaTec.AndroidApp.Activities
     /// <summary>
     /// Connects Strava: its authorization page opens in the browser, which comes back here through
     /// REDIRECT_URI with the code. The code is kept; the first Strava call exchanges it.
+    /// NoHistory drops the screen left for the browser, so the redirect's screen is the only one.
     /// </summary>
-    [Activity(ScreenOrientation = ScreenOrientation.Portrait, Exported = true)]
+    [Activity(ScreenOrientation = ScreenOrientation.Portrait, Exported = true, NoHistory = true)]
     [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataScheme = "vellatec", DataHost = "strava")]
     public class StravaConnectActivity : ActivityBase
     {
