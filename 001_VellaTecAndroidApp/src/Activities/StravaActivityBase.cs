@@ -91,7 +91,6 @@ namespace VellaTec.AndroidApp.Activities
             map = googleMap;
             map.Setup();
             map.ApplyCustomLayer(isPremium);
-            map.CameraChange += Map_CameraChange;
             map.PolylineClick += GoogleMap_PolylineClick;
 
             var response = await VellaTecApplication.Current.ExecuteCommandAsync(new GetPositionCommand());
@@ -100,7 +99,9 @@ namespace VellaTec.AndroidApp.Activities
                 map.Center(response.Position, 12);
             }
 
+            // After the first load, so the first Strava call is not made twice at once.
             await LoadAsync();
+            map.CameraChange += Map_CameraChange;
         }
 
         protected void ClearMarkers()
