@@ -114,7 +114,7 @@ namespace VellaTec.Device
             Crashes.Add(e);
         }
 
-        // Idle: nothing queued, no async void method or app HTTP request in flight, no tile being fetched, then a quiet spell.
+        // Idle: nothing queued, no async void method, pool work item or app HTTP request in flight, no tile being fetched, then a quiet spell.
         void Settle()
         {
             var queue = ActivityHost.Queue;
@@ -128,7 +128,7 @@ namespace VellaTec.Device
                 catch (Exception e) { Crash(e); ran = true; }
                 if (ActivityHost.Current != shown && (shown = ActivityHost.Current) != null) passed.Add(shown.GetType().Name);
                 if (ran) { quiet.Restart(); continue; }
-                if (queue.PendingOperations > 0 || http.InFlight > 0 || Maps.Any(m => m.TileOverlays.Any(o => !o.Fetching.IsCompleted))) quiet.Restart();
+                if (queue.PendingOperations > 0 || http.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || Maps.Any(m => m.TileOverlays.Any(o => !o.Fetching.IsCompleted))) quiet.Restart();
                 else if (quiet.ElapsedMilliseconds >= QuietMilliseconds) { Idle = true; return; }
                 Thread.Sleep(5);
             }
@@ -157,8 +157,9 @@ namespace VellaTec.Device
                 case "item":
                     var view = Find<AdapterView>(Arg(1));
                     var index = Index(Arg(2));
-                    if (view is AbsSpinner spinner) { ItemAt(view, index, null); spinner.SetSelection(index); }
-                    else ItemAt(view, index, (l, row, i) => w.Length > 3 ? Tap(Walk(row).FirstOrDefault(v => Name(v.Id) == w[3]) ?? throw new InputException("no " + w[3] + " in row " + i))
+                    if (view is AbsSpinner spinner && w.Length < 4) { ItemAt(view, index, null); spinner.SetSelection(index); }
+                    // An id in a spinner's row: that view in the open drop-down's row.
+                    else ItemAt(view, index, (l, row, i) => w.Length > 3 ? Tap(Walk(l is AbsSpinner s ? s.Adapter.GetDropDownView(i, null, l) : row).FirstOrDefault(v => Name(v.Id) == w[3]) ?? throw new InputException("no " + w[3] + " in row " + i))
                         : l.PerformItemClick(row, i, Adapter(l).GetItemId(i)));
                     break;
                 case "choose":

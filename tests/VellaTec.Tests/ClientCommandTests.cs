@@ -144,6 +144,21 @@ namespace VellaTec.Tests
         }
 
         [Fact]
+        public async Task TilesArchiveHoldsTheTilesAroundThePositionForEachComingQuarter()
+        {
+            await SignInAsync();
+
+            var archive = await App.ExecuteCommandAsync(new GetTilesArchiveCommand(new GeoCoordinate(45.764, 4.8357), MapLayer.Radar, 8));
+
+            Assert.Equal(24, archive.Tiles.Count);
+            Assert.InRange(archive.Tiles.Keys.First() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -60 * 1000, 15 * 60 * 1000);
+            Assert.All(archive.Tiles.Keys.Zip(archive.Tiles.Keys.Skip(1)), d => Assert.Equal(15 * 60 * 1000, d.Second - d.First));
+            var names = new[] { "130-90-8", "131-90-8", "132-90-8", "130-91-8", "131-91-8", "132-91-8", "130-92-8", "131-92-8", "132-92-8" };
+            Assert.All(archive.Tiles.Values, tiles => Assert.Equal(names.OrderBy(n => n), tiles.Keys.OrderBy(n => n)));
+            Assert.All(archive.Tiles.Values.SelectMany(t => t.Values), png => Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4)));
+        }
+
+        [Fact]
         public async Task PositionIsTheDeviceLocationOrAPermissionError()
         {
             var localization = App.Resolve<ILocalizationService>();

@@ -3,6 +3,7 @@ using System.Linq;
 using VellaTec.Client;
 using VellaTec.Client.Services;
 using VellaTec.Device;
+using Xamarin.Essentials;
 using Xunit;
 
 // The collections share the app's static state, so they run one at a time.
@@ -17,6 +18,8 @@ namespace VellaTec.Tests
 
         public PhoneFixture()
         {
+            // A freshly installed app: no session left by the library's own tests.
+            SecureStorage.Remove("SECURE_STORAGE_KEY_ACCOUNT_TOKEN");
             Phone.Start();
         }
 
@@ -38,6 +41,9 @@ namespace VellaTec.Tests
         protected DeviceTestBase(PhoneFixture fixture)
         {
             phone = fixture.Phone;
+            phone.Crashes.Clear();
+            // No session left by the previous job.
+            VellaTecApplication.Current.Resolve<IAccountTokenService>().RemoveAccountTokenAsync().Wait();
             In("online", "location 48.8566 2.3522");
         }
 
