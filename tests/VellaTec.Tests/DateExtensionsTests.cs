@@ -29,5 +29,26 @@ namespace VellaTec.Tests
             Assert.Equal(new List<int> { 1, 3, 5 }, cron.CronExpressionToDays());
             Assert.Equal(date, cron.CronExpressionToDate(true));
         }
+
+        [Fact]
+        public void RecurrentDaysMoveWithTheTimeAcrossMidnightInUtc()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                // 7:00 in Tokyo is 22:00 UTC the day before: Monday and Wednesday are Sunday and Tuesday in UTC.
+                var cron = DateTime.Today.AddHours(7).ToCronExpression(true, new List<int> { 1, 3 });
+
+                Assert.Equal("0 22 * * 0,2", cron);
+                Assert.Equal(new List<int> { 1, 3 }, cron.CronExpressionToDays());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 }

@@ -18,6 +18,14 @@ namespace VellaTec.Tests
         }
 
         [Fact]
+        public void DistanceBetweenEqualPointsIsZero()
+        {
+            var point = new GeoCoordinate(41.1, 2.35);
+
+            Assert.Equal(0, point.Distance(new GeoCoordinate(41.1, 2.35)));
+        }
+
+        [Fact]
         public void DirectionDetailsDecodesItsOwnPoints()
         {
             var direction = new DirectionDetails { EncodedPoints = "_p~iF~ps|U" };

@@ -10,10 +10,12 @@ namespace VellaTec.Client.Extensions
         /// <summary>
         /// Builds a five-field cron string in UTC, "minute hour day month dayOfWeek". For example,
         /// 14:05 UTC on 3 March gives "5 14 3 3 *", and recurrent days 1,3 give "5 14 * * 1,3".
-        /// When isRecurrent is true, recurrenceDays must not be null.
+        /// When isRecurrent is true, recurrenceDays must not be null; they are local days, moved
+        /// to the UTC day when the time crosses midnight in UTC.
         /// </summary>
         public static string ToCronExpression(this DateTime date, bool isRecurrent = false, IEnumerable<int> recurrenceDays = null)
         {
+            var dayShift = (date.ToUniversalTime().Date - date.Date).Days;
 
             // Converting first keeps the cron fields in UTC, and CronExpressionToDate reads them
             // back as UTC.
@@ -23,15 +25,15 @@ namespace VellaTec.Client.Extensions
             var day = isRecurrent ? "*" : date.Day.ToString();
             var month = isRecurrent ? "*" : date.Month.ToString();
             var dayOfweek = isRecurrent ?
-                                string.Join(",", recurrenceDays) :
+                                string.Join(",", recurrenceDays.Select(d => (d + dayShift + 7) % 7)) :
                                 "*";
             
             return $"{minute} {hour} {day} {month} {dayOfweek}";
         }
 
         /// <summary>
-        /// Reads only the last field; "*" gives an empty list, meaning the expression is not
-        /// recurrent.
+        /// Reads the UTC days of the last field back as local days; "*" gives an empty list,
+        /// meaning the expression is not recurrent.
         /// </summary>
         public static List<int> CronExpressionToDays(this string cronExpression)
         {
@@ -39,7 +41,9 @@ namespace VellaTec.Client.Extensions
             var days = items.Last();
             if (days == "*")
                 return new List<int>();
-            return days.Split(',').Select(d => int.Parse(d.Trim())).ToList();
+            var time = new DateTimeOffset(DateTime.UtcNow.Date.AddHours(int.Parse(items[1])).AddMinutes(int.Parse(items[0])), TimeSpan.Zero);
+            var dayShift = (time.ToLocalTime().Date - time.Date).Days;
+            return days.Split(',').Select(d => (int.Parse(d.Trim()) + dayShift + 7) % 7).ToList();
         }
 
         /// <summary>

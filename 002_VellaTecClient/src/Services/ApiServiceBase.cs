@@ -106,10 +106,10 @@ namespace VellaTec.Client.Services
                     switch (response.StatusCode)
                     {
                         case HttpStatusCode.BadRequest:
-                            // A 400 body is read as validation details; an unknown or empty code
-                            // falls back to BAD_REQUEST.
+                            // A 400 body is read as validation details; an empty body, or an
+                            // unknown or empty code, falls back to BAD_REQUEST.
                             var validationError = JsonConvert.DeserializeObject<ValidationProblemDetails>(await response.Content.ReadAsStringAsync());
-                            if (string.IsNullOrEmpty(validationError.ErrorCode) || !Enum.TryParse(validationError.ErrorCode, true, out ErrorCode errorCode))
+                            if (string.IsNullOrEmpty(validationError?.ErrorCode) || !Enum.TryParse(validationError.ErrorCode, true, out ErrorCode errorCode))
                             {
                                 errorCode = ErrorCode.BAD_REQUEST;
                             }
@@ -140,8 +140,8 @@ namespace VellaTec.Client.Services
         }
 
         /// <summary>
-        /// Returns null when offline or on transport failure; the HTTP status is not checked, so an
-        /// error body is returned as bytes.
+        /// Returns null when offline, on transport failure or when the server answers with an
+        /// error status.
         /// </summary>
         protected async Task<byte[]> GetByteArrayAsync(string relativePath)
         {
@@ -165,6 +165,8 @@ namespace VellaTec.Client.Services
             try
             {
                 HttpResponseMessage response = await httpClient.SendAsync(request);
+                if (!response.IsSuccessStatusCode)
+                    return null;
                 result = await response.Content.ReadAsByteArrayAsync();               
             }
             catch (Exception)

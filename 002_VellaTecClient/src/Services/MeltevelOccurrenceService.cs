@@ -22,7 +22,7 @@ namespace VellaTec.Client.Services
             TemperatureUnit temperatureUnit = await preferenceService.GetTemperatureUnitAsync();
             DistanceUnit distanceUnit = await preferenceService.GetDistanceUnitAsync();
 
-            var firendsResponse = await SendAsync<MyOccurrencesResponse>(HttpMethod.Get, $"occurrence/my?temperatureUnit={temperatureUnit.ToString()}&distanceUnit={distanceUnit.ToString()}", null, nameof(MyOccurrencesResponse));
+            var firendsResponse = await SendAsync<MyOccurrencesResponse>(HttpMethod.Get, $"occurrence/my?temperatureUnit={temperatureUnit.ToString()}&distanceUnit={distanceUnit.ToString()}", null, $"{nameof(MyOccurrencesResponse)}-{temperatureUnit}-{distanceUnit}");
             return firendsResponse;
         }
 

@@ -21,19 +21,21 @@ namespace VellaTec.Client.Services
         }
 
         /// <summary>
-        /// The cache key depends only on wayID, so requests for different partitions of the same
-        /// way share one cache entry.
+        /// A partition goes into the cache key, so partitions of the same way do not share one
+        /// cache entry.
         /// </summary>
         public async Task<WayDetails> GetWayAsync(int wayID, int? partitionId = null)
         {
             var route = $"way?id={wayID}";
+            var cacheKey = $"{nameof(WayDetails)}-{wayID}";
             if (partitionId.HasValue)
             {
                 route += $"&partitionId={partitionId.Value}";
+                cacheKey += $"-{partitionId.Value}";
             }
             // Passing a cache key lets the base class store or reuse this response under
-            // "WayDetails-{id}".
-            var response = await this.SendAsync<WayDetails>(HttpMethod.Get, route, null, $"{nameof(WayDetails)}-{wayID}", withAccessToken: true);
+            // "WayDetails-{id}" or "WayDetails-{id}-{partitionId}".
+            var response = await this.SendAsync<WayDetails>(HttpMethod.Get, route, null, cacheKey, withAccessToken: true);
             return response;
         }
 
@@ -45,9 +47,8 @@ namespace VellaTec.Client.Services
 
         public async Task<GetPublicWaysResponse> GetPublicWaysAsync(WayMode wayMode, WayVisibility wayVisibility, GeoCoordinate location, double radiusInMeter)
         {
-            // Coordinates are forced to dot-decimal; radiusInMeter is formatted with the current
-            // culture and is not normalised.
-            var response = await this.SendAsync<GetPublicWaysResponse>(HttpMethod.Get, "way/public" + string.Format("?mode={0}&visibility={1}&longitude={2}", wayMode, wayVisibility, location.Longitude.ToString().Replace(",", ".")) + string.Format("&latitude={0}&radiusInMeter={1}", location.Latitude.ToString().Replace(",", "."), radiusInMeter), null, withAccessToken: true);
+            // Coordinates and radiusInMeter are forced to dot-decimal.
+            var response = await this.SendAsync<GetPublicWaysResponse>(HttpMethod.Get, "way/public" + string.Format("?mode={0}&visibility={1}&longitude={2}", wayMode, wayVisibility, location.Longitude.ToString().Replace(",", ".")) + string.Format("&latitude={0}&radiusInMeter={1}", location.Latitude.ToString().Replace(",", "."), radiusInMeter.ToString().Replace(",", ".")), null, withAccessToken: true);
             return response;
         }
 

@@ -66,14 +66,13 @@ namespace VellaTec.Client.Services
                 if (response.Success)
                 {
                     notificationSettings.RegistrationId = response.RegistrationId;
+                    await SaveGlobalSettingsAsync(notificationSettings);
                 }
                 else
                 {
                     return;
                 }
             }
-            // The newly obtained registration id is not saved back here, so a later call registers
-            // again.
             await deviceService.UpdateDeviceAsync(notificationSettings.RegistrationId, notificationSettings.Handle, platform);
         }
 

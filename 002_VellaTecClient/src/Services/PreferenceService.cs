@@ -44,14 +44,13 @@ namespace VellaTec.Client.Services
                     return value;
                 }
             }
-            // Only these four region codes get Fahrenheit; every other region gets Celsius.
+            // Only these three region codes get Fahrenheit; every other region gets Celsius.
             var regionInfo = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpper();
             switch(regionInfo)
             {
                 case "US":
                 case "LR":
                 case "MM":
-                case "GB":
                     await storageService.SetPreferenceAsync("PREFERENCE_TEMPERATURE", TemperatureUnit.Fahrenheit.ToString());
                     return TemperatureUnit.Fahrenheit;
             }

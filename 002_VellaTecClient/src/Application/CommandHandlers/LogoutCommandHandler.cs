@@ -27,14 +27,24 @@ namespace VellaTec.Client.Application.CommandHandlers
         {
             await accountTokenService.RemoveAccountTokenAsync();
 
-            // Replies cached per way or occurrence are found through the cached lists.
-            var keys = new List<string>() { nameof(ListFriendsResponse), nameof(MyWaysResponse), nameof(MyOccurrencesResponse), nameof(WeatherPlace) };
+            // Replies cached per way or occurrence are found through the cached lists; the
+            // occurrence list is cached once per pair of units.
+            var keys = new List<string>() { nameof(ListFriendsResponse), nameof(MyWaysResponse), nameof(WeatherPlace) };
             var ways = await storageService.GetPreferenceAsync<MyWaysResponse>(nameof(MyWaysResponse)) ?? new MyWaysResponse();
             keys.AddRange(ways.Select(w => $"{nameof(WayDetails)}-{w.WayID}"));
-            var occurrences = await storageService.GetPreferenceAsync<MyOccurrencesResponse>(nameof(MyOccurrencesResponse)) ?? new MyOccurrencesResponse();
+            var occurrences = new List<WayOccurrenceSummary>();
+            foreach (TemperatureUnit temperatureUnit in Enum.GetValues(typeof(TemperatureUnit)))
+            {
+                foreach (DistanceUnit distanceUnit in Enum.GetValues(typeof(DistanceUnit)))
+                {
+                    keys.Add($"{nameof(MyOccurrencesResponse)}-{temperatureUnit}-{distanceUnit}");
+                    occurrences.AddRange(await storageService.GetPreferenceAsync<MyOccurrencesResponse>(keys.Last()) ?? new MyOccurrencesResponse());
+                }
+            }
             foreach (var occurrence in occurrences)
             {
                 keys.Add($"{nameof(WayDetails)}-{occurrence.WayID}");
+                keys.Add($"{nameof(WayDetails)}-{occurrence.WayID}-{occurrence.PartitionID}");
                 foreach (TemperatureUnit temperatureUnit in Enum.GetValues(typeof(TemperatureUnit)))
                 {
                     foreach (DistanceUnit distanceUnit in Enum.GetValues(typeof(DistanceUnit)))

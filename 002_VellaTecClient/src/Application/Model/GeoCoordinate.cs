@@ -64,8 +64,8 @@ namespace VellaTec.Client.Application.Model
             var cosDeltaLongitude = Math.Cos(toRadians(Longitude) - toRadians(coord.Longitude));
 
             // For points that are equal or very close, rounding can push the argument just past 1,
-            // and Acos then returns NaN.
-            var val = Math.Acos(sinLat1 * sinLat2 + cosLat1 * cosLat2 * cosDeltaLongitude);
+            // where Acos returns NaN, so it is kept within -1..1.
+            var val = Math.Acos(Math.Max(-1, Math.Min(1, sinLat1 * sinLat2 + cosLat1 * cosLat2 * cosDeltaLongitude)));
 
             return 1000 * earthRadius * val;
         }
