@@ -164,6 +164,14 @@ namespace VellaTec.Tests
                 In("push notification=OccurrenceStarting message={\"WayName\":\"Evening ride\",\"StartDate\":1700000000,\"Temperature\":12,\"PrecipitationProb\":10,\"WeatherCondition\":\"DrySky\"}"));
             Assert.Matches("\\[WayBadConditionNotification\\] .*: 3 °C - .*80 %",
                 In("push notification=WayBadCondition message={\"WayName\":\"Evening ride\",\"StartDate\":1700000000,\"Temperature\":3,\"PrecipitationProb\":80,\"WeatherCondition\":\"Snow\"}"));
+
+            // Each notification opens the closed app, also once another one was tapped.
+            var last = ActivityHost.Notifications.Count - 1;
+            foreach (var tapped in new[] { last - 2, last })
+            {
+                while (phone.Activity != null) In("back");
+                Assert.Contains("== MainActivity", In("notif " + tapped));
+            }
         }
 
         [Fact]
@@ -207,6 +215,11 @@ namespace VellaTec.Tests
             screen = In("back", "tap btn_menu", "menu menu_all_rides");
             Assert.DoesNotContain("Canal loop", screen);
             Assert.Contains("toast: " + S(Resource.String.webservice_errorCode_exceptionOcurred), screen);
+
+            // My week with no list at all: its filter drawer still opens and closes.
+            var preferences = App.Resolve<IPreferenceService>();
+            App.Resolve<IStorageService>().RemovePreference($"{nameof(MyOccurrencesResponse)}-{await preferences.GetTemperatureUnitAsync()}-{await preferences.GetDistanceUnitAsync()}");
+            Assert.DoesNotContain("Canal loop", In("launch", "drawer filter_drawer", "drawer filter_drawer"));
         }
 
         [Fact]

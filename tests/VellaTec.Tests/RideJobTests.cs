@@ -122,6 +122,13 @@ namespace VellaTec.Tests
             screen = Do("type txt_wayName Lake tour again", "tap btn_createWay");
             Has(screen, "== MyRidesActivity", "\"Lake tour again\"");
 
+            // A recycled row, as when the list scrolls, opens one menu, for the ride it shows now.
+            var rides = phone.Find<Android.Widget.ListView>("myWays").Adapter;
+            rides.GetView(1, rides.GetView(0, null, null), null).FindViewById<Android.Views.View>(VellaTec.AndroidApp.Resource.Id.btnWayMenu).PerformClick();
+            Assert.Single(Regex.Matches(Do("wait"), "popup menu:"));
+            Has(Do("menu poppupEdit"), "#txt_wayName \"" + ((VellaTec.AndroidApp.Adapters.WaySummaryAdapter)rides).GetItem(1).Name + "\"");
+            Do("back");
+
             screen = Do("hold myWays 0", "menu poppupViewStatistic");
             Has(screen, "#txt_wayName \"Lake tour (return)\"");
             screen = Do("tap btn_createWay");

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MediatR;
+using VellaTec.AndroidApp;
+using VellaTec.AndroidApp.Adapters;
 using VellaTec.Client;
 using VellaTec.Client.Application.Model;
 using VellaTec.Client.Services;
@@ -72,7 +74,12 @@ namespace VellaTec.Tests
                 Assert.Contains("#button_more_details img=ic_hide_details", In("launch"));
                 Assert.Contains("#button_more_details img=ic_more_details", In("tap button_more_details"));
 
-                In("drawer filter_drawer", "item spinner_ways 2 checkboxFilter");
+                // A recycled drop-down row, as when the list scrolls, shows and toggles the way at its new position.
+                In("drawer filter_drawer");
+                var ways = (EntityFilterAdapter)phone.Find<Android.Widget.Spinner>("spinner_ways").Adapter;
+                var row = ways.GetDropDownView(2, ways.GetDropDownView(0, null, null), null);
+                Assert.Equal("Nice ride", row.FindViewById<Android.Widget.TextView>(Resource.Id.textViewTitle).Text);
+                row.FindViewById<Android.Widget.CheckBox>(Resource.Id.checkboxFilter).PerformClick();
                 Assert.Equal(new[] { "Nice ride" }, Names(In("drawer filter_drawer")));
                 Assert.Equal(4, Names(In("drawer filter_drawer", "tap btn_remove_filters")).Count);
 
@@ -126,6 +133,21 @@ namespace VellaTec.Tests
             Assert.Contains("#occurrenceTitle \"Shared ride\"", screen);
             Assert.DoesNotContain("occurrenceEditButton", screen);
             Assert.Equal(new[] { "Member ride" }, Names(In("tap occurenceDeleteButton", "answer ok")));
+        }
+
+        // Job 6: on a one-way ride, a wind marker comes back after each 150 m of steps.
+        [Fact]
+        public void OneWayRideShowsWindAgainEvery150Metres()
+        {
+            SignInNew("Wind");
+            Ride("Early ride", 48.85, 2.35, tomorrow.AddHours(7));
+            var steps = Enumerable.Range(1, 6).Select(i => new DirectionStep { Location = new GeoCoordinate(48.85 + i * 0.00054, 2.35) }).ToList();
+            Run(new CreateDirectionCommand("Short steps", null, false, new GeoCoordinate(48.85, 2.35), steps, null, 0, tomorrow.AddHours(9), TimeSpan.FromHours(1), new List<int>(), WayMode.Bike, WayVisibility.Private, 0, 0));
+
+            In("launch", "item my_ways 1");
+
+            // Start and end, weather on the start and the six 60 m steps, wind on the start, the first step and the fourth.
+            Assert.Equal(12, phone.Maps.Single().Markers.Count);
         }
 
         // Job 7: the forecast charts the short range; the other ranges raise the premium offer.

@@ -85,10 +85,10 @@ namespace VellaTec.AndroidApp.Activities
         protected override void OnResume()
         {
             base.OnResume();
-            // Resetting here allows a new sign-in each time the screen returns, such as after a
-            // failed attempt or coming back from the sign-in intent.
-            signed = false;
-            HideBusyIndicator();
+            // A sign-in under way keeps its flag and its indicator; a failed attempt clears the
+            // flag itself, which allows a new sign-in.
+            if (!signed)
+                HideBusyIndicator();
         }
 
         public void OnConnectionFailed(ConnectionResult result)

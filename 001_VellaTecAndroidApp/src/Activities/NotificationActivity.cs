@@ -58,6 +58,7 @@ namespace VellaTec.AndroidApp.Activities
             checkboxDailyBadConditionOnly = FindViewById<CheckBox>(Resource.Id.checkboxDailyBadConditionOnly);
             // Enabled state follows the switch's layout default here; once loaded settings set
             // Checked, the CheckedChange handler keeps the dependent controls in step.
+            cronDailyNotif.Enabled = switchDaliyNotif.Checked;
             checkboxDailyBadConditionOnly.Enabled = switchDaliyNotif.Checked;
 
             switchDaliyNotif.CheckedChange += (s, a) => 

@@ -265,12 +265,6 @@ namespace VellaTec.AndroidApp.Activities
                             }
                             else
                             {
-                                // A step with no distance adds 0, so the sum stays at zero and
-                                // that step still gets a wind marker.
-                                distanceBeforeAddMarker += step.Distance?.MetricValue ?? 0d;
-                                if (distanceBeforeAddMarker >= 150)
-                                    distanceBeforeAddMarker = 0d;
-
                                 // The offset radius grows with the total route length so the wind
                                 // icon sits beside the weather icon at a visible distance: 25 m
                                 // under 2 km, 250 m under 4 km, 350 m under 5 km, else 500 m.
@@ -299,6 +293,12 @@ namespace VellaTec.AndroidApp.Activities
 
                             markers.Add(windGoggleMapMarker);
                         }
+
+                        // A step with no distance adds 0, so a sum at zero stays there and the next
+                        // step still gets a wind marker.
+                        distanceBeforeAddMarker += step.Distance?.MetricValue ?? 0d;
+                        if (distanceBeforeAddMarker >= 150)
+                            distanceBeforeAddMarker = 0d;
                     }
                 }
 

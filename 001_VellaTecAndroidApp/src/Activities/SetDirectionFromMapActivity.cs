@@ -326,7 +326,7 @@ namespace VellaTec.AndroidApp.Activities
             if (!isPremium && markers.Count >= 2)
             {
                 new AlertDialog.Builder(this)
-                    .SetTitle(Resource.String.yes)
+                    .SetTitle(Resource.String.VellaTec)
                     .SetMessage(Resource.String.MaxFreeMode_Message)
                     .SetPositiveButton(Resource.String.yes, (s, args) =>
                     {

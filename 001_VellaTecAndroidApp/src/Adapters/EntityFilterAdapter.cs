@@ -27,34 +27,36 @@ namespace VellaTec.AndroidApp.Adapters
 		}
 
 		/// <summary>
-		/// Views are bound only when first created. A recycled convertView keeps the text, checkbox
-		/// state and handlers of the row it was built for.
+		/// Handlers are attached only when a view is first created; a recycled convertView is bound
+		/// again to the item at its new position, which its checkbox's tag keeps.
 		/// </summary>
 		public override View GetDropDownView(int position, View convertView, ViewGroup parent)
 		{
 			var item = Items[position];
+			var isNew = convertView == null;
 
-			if (convertView == null)
-			{
+			if (isNew)
 				convertView = CreateItemView(position, convertView, parent);
 
-				var textView = convertView.FindViewById<TextView>(Resource.Id.textViewTitle);
-				var checkbox = convertView.FindViewById<CheckBox>(Resource.Id.checkboxFilter);
+			var textView = convertView.FindViewById<TextView>(Resource.Id.textViewTitle);
+			var checkbox = convertView.FindViewById<CheckBox>(Resource.Id.checkboxFilter);
 
-				// isFromView stops setting the initial checkbox state from writing back to the
-				// item.
-				isFromView = true;
-				textView.Text = item.Name;
-				checkbox.Checked = item.Checked;
-				isFromView = false;
+			// isFromView stops setting the checkbox state of the item shown from writing back to
+			// an item.
+			isFromView = true;
+			checkbox.Tag = position;
+			textView.Text = item.Name;
+			checkbox.Checked = item.Checked;
+			isFromView = false;
 
+			if (isNew)
+			{
 				checkbox.CheckedChange += (s, args) =>
 				{
 					if (!isFromView)
 					{
-						// The handler captures position, so it always updates the row the view was
-						// created for.
-						Items[position].Checked = args.IsChecked;
+						// The tag holds the position the row shows now.
+						Items[(int)checkbox.Tag].Checked = args.IsChecked;
 					}
 				};
 

@@ -36,9 +36,11 @@ namespace VellaTec.AndroidApp.Adapters
             view.FindViewById<TextView>(Resource.Id.txtWayName).SetText(item.Name, TextView.BufferType.Normal);
 
             var wayMenu = view.FindViewById<View>(Resource.Id.btnWayMenu);
-            // A recycled row keeps its earlier handlers, so after scrolling one tap can fire
-            // onClick several times, including for positions the row showed before.
-            wayMenu.Click += (s, a) => onClick(position, wayMenu);
+            // The handler is attached once per row view and reads the position the row shows now
+            // from the tag, so a recycled row fires onClick once, for its current position.
+            wayMenu.Tag = position;
+            if (convertView == null)
+                wayMenu.Click += (s, a) => onClick((int)wayMenu.Tag, wayMenu);
 
             return view;
         }
@@ -78,11 +80,15 @@ namespace VellaTec.AndroidApp.Adapters
             }
 
             var divider = view.FindViewById<View>(Resource.Id.listDivider);
-            // Only the last row hides its divider, and nothing makes it visible again, so a
-            // recycled last row would keep it hidden at another position.
+            // Only the last row hides its divider; every other row shows it, so a recycled last
+            // row gets it back.
             if(position == itemsCount - 1)
             {
                 divider.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                divider.Visibility = ViewStates.Visible;
             }
 
             return view;

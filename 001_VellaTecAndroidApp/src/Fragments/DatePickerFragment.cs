@@ -27,6 +27,22 @@ namespace VellaTec.AndroidApp.Fragments
             timeSelectedHandler = onTimeSelected;
         }
 
+        // Android recreates a shown dialog fragment through this constructor after a rotation or a
+        // restore; what the other constructor was given is gone, so that copy closes.
+        public DatePickerFragment()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                ShowsDialog = false;
+                Dismiss();
+            }
+        }
+
         // The picker's month is 0-based.
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {

@@ -22,9 +22,25 @@ namespace VellaTec.AndroidApp.Fragments
             this.setAction = setAction;
         }
 
+        // Android recreates a shown dialog fragment through this constructor after a rotation or a
+        // restore; what the other constructor was given is gone, so that copy closes.
+        public DurationPickerFragment()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                ShowsDialog = false;
+                Dismiss();
+            }
+        }
+
         /// <summary>
-        /// The dialog is built from constructor fields, so on recreation the state comes from this
-        /// instance, not from the bundle.
+        /// The dialog is built from constructor fields; a copy recreated from the bundle closes
+        /// before it builds one.
         /// </summary>
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {

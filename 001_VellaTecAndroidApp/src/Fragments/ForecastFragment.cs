@@ -133,9 +133,9 @@ namespace VellaTec.AndroidApp.Fragments
                 case ForecastChartType.Detailed:
                     // Non-subscribers see only the next 12 hours. Later points are zeroed, and
                     // their temperature is pinned to the minimum so the line stays flat at the
-                    // bottom. Min needs at least one forecast.
+                    // bottom. Min needs at least one forecast, so a place without any skips this.
                     datas = weatherPlace.HourlyForecasts?.Select((forecast) => { return forecast.ToChartData(); })?.ToList();
-                    if (!isPremium)
+                    if (!isPremium && datas?.Count > 0)
                     {
                         int minDailyTemperature = datas.Min(d => d.Temperature);
                         datas.ForEach(d =>
@@ -158,7 +158,7 @@ namespace VellaTec.AndroidApp.Fragments
                         .Where((forecast) => { return forecast.Date <= DateTimeOffset.UtcNow.AddDays(3); })
                         .ToList();
                     // Non-subscribers see only the next 4 hours unmasked.
-                    if (!isPremium)
+                    if (!isPremium && datas?.Count > 0)
                     {
                         int minHourlyTemperature = datas.Min(d => d.Temperature);
                         datas.ForEach(d =>
@@ -177,7 +177,7 @@ namespace VellaTec.AndroidApp.Fragments
                 case ForecastChartType.Long:
                     datas = weatherPlace.ShortRangeForecasts?.Select((forecast) => { return forecast.ToChartData(); })?.ToList();
                     // In the long range every point is masked for non-subscribers.
-                    if (!isPremium)
+                    if (!isPremium && datas?.Count > 0)
                     {
                         int minShortRangeTemperature = datas.Min(d => d.Temperature);
                         datas.ForEach(d =>

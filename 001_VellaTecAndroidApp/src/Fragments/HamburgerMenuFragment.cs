@@ -42,8 +42,8 @@ namespace VellaTec.AndroidApp.Fragments
                 navigationView.Menu.FindItem(Resource.Id.menu_upgrade).SetVisible(false);
             }
             // The twitter entry stays visible only when the current culture name is fr-FR,
-            // compared case-insensitively through ToLower.
-            if (MeltevelActivityBase.CurrentCulture.Name.ToLower() != "fr-fr")
+            // compared case-insensitively through ToLower; without a host activity it is hidden.
+            if (MeltevelActivityBase?.CurrentCulture.Name.ToLower() != "fr-fr")
             {
                 navigationView.Menu.FindItem(Resource.Id.twitter).SetVisible(false);
             }

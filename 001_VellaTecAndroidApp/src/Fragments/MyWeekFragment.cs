@@ -294,10 +294,11 @@ namespace VellaTec.AndroidApp.Fragments
             this.layoutButtons.Visibility = ViewStates.Visible;
 
             // Only checked items become filter values. Alert IDs map back to WeatherWarningType
-            // because the alert entries were built from those enum values cast to int.
-            var wayFilters = ((EntityFilterAdapter)this.spinnnerWays.Adapter).Items.Where(i => i.Checked).Select(i => i.ID).ToList();
+            // because the alert entries were built from those enum values cast to int. Until a
+            // load has built the spinners, the saved filter stays as it is.
+            var wayFilters = ((EntityFilterAdapter)this.spinnnerWays.Adapter)?.Items.Where(i => i.Checked).Select(i => i.ID).ToList() ?? this.filter.WayIds;
 
-            var alertFilters = ((EntityFilterAdapter)this.spinnerAlerts.Adapter).Items.Where(i => i.Checked).Select(i => (WeatherWarningType)i.ID).ToList();
+            var alertFilters = ((EntityFilterAdapter)this.spinnerAlerts.Adapter)?.Items.Where(i => i.Checked).Select(i => (WeatherWarningType)i.ID).ToList() ?? this.filter.Alerts;
 
             await this.filter.Save(wayFilters, alertFilters);
 
@@ -306,8 +307,11 @@ namespace VellaTec.AndroidApp.Fragments
 
         private async void RemoveFiltersButton_Click(object sender, EventArgs e)
         {
-            // The drawer is closed before the reset. The reload then rebuilds both spinners with
-            // nothing checked.
+            // The drawer-closed handler saves what the spinners have checked, so they are cleared
+            // before the drawer is closed. The reload then rebuilds both spinners with nothing
+            // checked.
+            foreach (var spinner in new[] { this.spinnnerWays, this.spinnerAlerts })
+                ((EntityFilterAdapter)spinner.Adapter)?.Items.ForEach(i => i.Checked = false);
             this.filterDrawer.CloseDrawer((int)Android.Views.GravityFlags.End);
             await this.filter.Reset();
             this.LoadWeek();

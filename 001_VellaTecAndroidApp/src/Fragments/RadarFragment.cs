@@ -119,8 +119,9 @@ namespace VellaTec.AndroidApp.Fragments
         /// </summary>
         private Task AddTilesAsync()
         {
-            // Overlays from an earlier place are cleared from this list but are not removed from
-            // the map.
+            // Overlays from an earlier place are removed from the map before the list is cleared.
+            foreach (var tile in tiles)
+                tile.tileOverlay.Remove();
             tiles.Clear();
 
             MeltevelActivityBase?.ShowBusyIndicator();
@@ -464,8 +465,8 @@ namespace VellaTec.AndroidApp.Fragments
 
         private void ShowPopup()
         {
-            // The flag stops repeated trackball moves from stacking dialogs. Only the close button
-            // resets it.
+            // The flag stops repeated trackball moves from stacking dialogs. Either button resets
+            // it.
             if (isSubscriptionPoppupOpen)
                 return;
 
@@ -476,6 +477,7 @@ namespace VellaTec.AndroidApp.Fragments
                        .SetCancelable(false)
                        .SetPositiveButton(Resource.String.premiumSubscription, (s, args) =>
                        {
+                           isSubscriptionPoppupOpen = false;
                            Intent i = new Intent(this.Activity, typeof(SubsriptionActivity));
                            StartActivity(i);
                        })

@@ -23,6 +23,22 @@ namespace VellaTec.AndroidApp.Fragments
             this.culture = culture;
         }
 
+        // Android recreates a shown dialog fragment through this constructor after a rotation or a
+        // restore; what the other constructor was given is gone, so that copy closes.
+        public RecurrencePickerFragment()
+        {
+        }
+
+        public override void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                ShowsDialog = false;
+                Dismiss();
+            }
+        }
+
         public override Android.App.Dialog OnCreateDialog(Android.OS.Bundle savedInstanceState)
         {
             // setAction is handed to the dialog, which reports the chosen weekdays through it.

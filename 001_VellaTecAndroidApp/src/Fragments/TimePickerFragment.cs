@@ -55,6 +55,22 @@ namespace VellaTec.AndroidApp.Fragments
             this.cultureInfo = cultureInfo;
         }
 
+        // Android recreates a shown dialog fragment through this constructor after a rotation or a
+        // restore; what the other constructor was given is gone, so that copy closes.
+        public TimePickerFragment()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                ShowsDialog = false;
+                Dismiss();
+            }
+        }
+
         #endregion
 
         // A culture whose short time shows AM/PM gets the 12-hour picker.

@@ -23,6 +23,22 @@ namespace VellaTec.AndroidApp.Fragments
             this.wayVisibility = wayVisibility;
             this.setAction = setAction;
         }
+
+        // Android recreates a shown dialog fragment through this constructor after a rotation or a
+        // restore; what the other constructor was given is gone, so that copy closes.
+        public VisibilityPickerFragment()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                ShowsDialog = false;
+                Dismiss();
+            }
+        }
         
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {

@@ -54,8 +54,8 @@ namespace VellaTec.AndroidApp.Fragments
             isActiveSwtich = view.FindViewById<Switch>(Resource.Id.isActive);
             imgWayMode = view.FindViewById<ImageView>(Resource.Id.modalities_list_icon);
 
-            // Starts loading without waiting; the save handler is attached next, so a tap before
-            // loading ends finds way still null.
+            // Starts loading without waiting; the save handler is attached next, and does nothing
+            // while way is not loaded.
             LoadWay();            
             Button button = view.FindViewById<Button>(Resource.Id.btn_updateWay);
             button.Click += CreateWayButton_Click;
@@ -121,6 +121,7 @@ namespace VellaTec.AndroidApp.Fragments
                 properties.Add("Initialized", initialized.ToString());
                 properties.Add("Loaded", loaded.ToString());
                 Analytics.TrackEvent(arg, properties);
+                VellaTecApplication.Current.NotifyError(ErrorCode.GeneralError);
             }            
         }
 
@@ -241,10 +242,12 @@ namespace VellaTec.AndroidApp.Fragments
 
         /// <summary>
         /// Sends every field of the form to the server; the active state comes from the switch at
-        /// the moment of the tap.
+        /// the moment of the tap. Nothing is sent before the ride has loaded.
         /// </summary>
         private async void CreateWayButton_Click(object sender, EventArgs e)
         {
+            if (way?.Success != true)
+                return;
             UpdateWayResponse response = null;
             MeltevelActivityBase?.ShowBusyIndicator();
             try
@@ -252,19 +255,21 @@ namespace VellaTec.AndroidApp.Fragments
                 Analytics.TrackEvent("Update Ride");
                 response = await VellaTecApplication.Current.ExecuteCommandAsync(new UpdateWayCommand(WayID, txtWayName.Text, txtWayDescription.Text, WayDate, WayDuration, WayVisibility, way.DepartureDistancePrivacy, way.ArrivalDistancePrivacy, isActiveSwtich.Checked, IsWayRecurrent, WayRecurrenceDays));
             }
+            catch (Exception)
+            {
+                // A command that throws is reported below as a general error.
+            }
             finally
             {
                 MeltevelActivityBase?.HideBusyIndicator();
             }
-            // If the command throws, the exception leaves this async void handler after the busy
-            // indicator is hidden.
-            if (response.Success)
+            if (response?.Success == true)
             {                
                 Toast.MakeText(Activity, Resource.String.modificationSucceed, ToastLength.Long).Show();                
             }
             else
             {
-                VellaTecApplication.Current.NotifyError(response.ErrorCode);
+                VellaTecApplication.Current.NotifyError(response?.ErrorCode ?? ErrorCode.GeneralError);
             }
         }
 

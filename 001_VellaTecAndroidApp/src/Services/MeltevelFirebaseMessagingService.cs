@@ -190,9 +190,9 @@ namespace VellaTec.AndroidApp.Services
         {
             var notificationIntent = new Intent(this, typeof(MainActivity));
             notificationIntent.AddFlags(ActivityFlags.ClearTop);
-            // Request code 0 with OneShot means every notification here shares one pending intent,
-            // which can be sent only once.
-            var pendingIntent = PendingIntent.GetActivity(this, 0, notificationIntent, PendingIntentFlags.OneShot);
+            // Request code 0 means every notification here shares one pending intent, so it is not
+            // one-shot: each notification still opens the app after another was tapped.
+            var pendingIntent = PendingIntent.GetActivity(this, 0, notificationIntent, PendingIntentFlags.Immutable);
             var bitmap = BitmapFactory.DecodeResource(Resources, Resource.Drawable.testbg);
 
             // A group summary keyed by the channel id is posted under the fixed group id, so it

@@ -113,9 +113,11 @@ namespace VellaTec.AndroidApp.Views
             else
             {
                 wayNameTextView.Visibility = ViewStates.Gone;
-                // This line is not null-guarded, so a layout that has a ride-name view must also
-                // have the ride-mode image, or an empty way name throws.
-                wayModeImageView.Visibility = ViewStates.Gone;
+                // The ride-mode image is optional in a layout.
+                if (wayModeImageView != null)
+                {
+                    wayModeImageView.Visibility = ViewStates.Gone;
+                }
             }
             var warningWeatherImgView = view.FindViewById<ImageView>(Resource.Id.warning_weather_condition_img);
 

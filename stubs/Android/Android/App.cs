@@ -537,15 +537,31 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
+        // As on Android, an equal intent (target, action, data, type) under the same request code gets the live token back.
+        static readonly List<(int requestCode, PendingIntent token)> live = new List<(int, PendingIntent)>();
         readonly Context context;
-        PendingIntent(Context context, Intent intent) { this.context = context; Intent = intent; }
+        readonly bool oneShot;
+        PendingIntent(Context context, Intent intent, bool oneShot) { this.context = context; Intent = intent; this.oneShot = oneShot; }
 
         public Intent Intent { get; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            var same = live.FirstOrDefault(l => l.requestCode == requestCode && l.token.Intent.TargetType == intent.TargetType && l.token.Intent.Action == intent.Action
+                && l.token.Intent.Data?.ToString() == intent.Data?.ToString() && l.token.Intent.Type == intent.Type).token;
+            if (same != null) return same;
+            var token = new PendingIntent(context, intent, flags.HasFlag(PendingIntentFlags.OneShot));
+            live.Add((requestCode, token));
+            return token;
+        }
 
-        // What tapping the notification does.
-        public void Send() => ActivityHost.StartActivity(context, Intent, -1);
+        // What tapping the notification does; a one-shot token is cancelled once sent, and a cancelled one opens nothing.
+        public void Send()
+        {
+            if (!live.Exists(l => l.token == this)) return;
+            if (oneShot) live.RemoveAll(l => l.token == this);
+            ActivityHost.StartActivity(context, Intent, -1);
+        }
     }
 
     // Recorded for the device to print; ContentIntent.Send() is a tap on it.

@@ -31,6 +31,7 @@ namespace Android.Views
         public bool Clickable { get; set; }
         public bool Focusable { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
+        public Java.Lang.Object Tag { get; set; }
         public Graphics.Color BackgroundColor { get; private set; }
         // Shown: visible itself and every parent up to a window.
         public bool IsShown => Visibility == ViewStates.Visible && (Parent == null || Parent.IsShown);

@@ -305,7 +305,8 @@ namespace AndroidX.DrawerLayout.Widget
             var drawer = Drawer(gravity);
             if (drawer == null || drawer.Visibility != ViewStates.Visible) return;
             drawer.Visibility = ViewStates.Invisible;
-            DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawer));
+            // Reported once the drawer has slid shut, later on the UI queue, as on Android.
+            Android.App.ActivityHost.Post(() => DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawer)));
         }
 
         public class DrawerOpenedEventArgs : EventArgs

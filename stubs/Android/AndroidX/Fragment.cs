@@ -189,15 +189,25 @@ namespace AndroidX.Fragment.App
     {
         public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
+        public bool ShowsDialog { get; set; } = true;
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 
         public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
 
-        public virtual void Dismiss() => Dialog?.Dismiss();
+        public virtual void Dismiss()
+        {
+            if (Dialog != null) Dialog.Dismiss();
+            else manager?.BeginTransaction().Remove(this).Commit();
+        }
 
         internal override void CreateView(ViewGroup container)
         {
+            if (!ShowsDialog)
+            {
+                base.CreateView(container);
+                return;
+            }
             Dialog = OnCreateDialog(null);
             Dialog.SetCancelable(Cancelable);
             base.CreateView(null);

@@ -13,6 +13,8 @@ namespace Java.Lang
 
         public static implicit operator Object(Object[] value) => Wrap(value);
         public static explicit operator Object[](Object value) => (Object[])value?.value;
+        public static implicit operator Object(int value) => Wrap(value);
+        public static explicit operator int(Object value) => (int)value.value;
     }
 
     public interface ICharSequence { }
