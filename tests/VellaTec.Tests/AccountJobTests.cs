@@ -152,10 +152,6 @@ namespace VellaTec.Tests
             var handle = "push-" + Guid.NewGuid().ToString("N");
             In("token " + handle);
             Assert.True(await RegisteredAsync(handle));
-            // A token received offline registers at the next start, and the registration is kept.
-            handle += "-offline";
-            In("offline", "token " + handle, "online", "launch");
-            Assert.True(await RegisteredAsync(handle));
 
             Assert.Contains("] Hello riders: New season", In("push notification=GlobalMessage message={\"TitleEn\":\"Hello riders\",\"TextEn\":\"New season\"}"));
             Assert.Contains("] " + S(Resource.String.daily_notification_message_for_bad_weather) + ": 21 °C - ",
@@ -172,6 +168,11 @@ namespace VellaTec.Tests
                 while (phone.Activity != null) In("back");
                 Assert.Contains("== MainActivity", In("notif " + tapped));
             }
+
+            // A token received offline registers at the next start, and the registration is kept.
+            handle += "-offline";
+            In("offline", "token " + handle, "online", "launch");
+            Assert.True(await RegisteredAsync(handle));
         }
 
         [Fact]
