@@ -41,8 +41,7 @@ namespace VellaTec.AndroidApp.Adapters
 			var textView = convertView.FindViewById<TextView>(Resource.Id.textViewTitle);
 			var checkbox = convertView.FindViewById<CheckBox>(Resource.Id.checkboxFilter);
 
-			// isFromView stops setting the checkbox state of the item shown from writing back to
-			// an item.
+			// isFromView stops binding the checkbox state from writing back to an item.
 			isFromView = true;
 			checkbox.Tag = position;
 			textView.Text = item.Name;
