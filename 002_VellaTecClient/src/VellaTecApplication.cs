@@ -54,10 +54,10 @@ namespace VellaTec.Client
 
             var container = builder.Build();
 
-            var appSettingsService = container.Resolve<IPreferenceService>();
+            var preferenceService = container.Resolve<IPreferenceService>();
             // Blocks synchronously on preference loading; callers on a thread with a
             // synchronization context can deadlock here.
-            appSettingsService.InitializePreferenceAsync().Wait();
+            preferenceService.InitializePreferenceAsync().Wait();
 
             Current = new VellaTecApplication(container);
         }

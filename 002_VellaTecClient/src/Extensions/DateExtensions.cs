@@ -51,11 +51,11 @@ namespace VellaTec.Client.Extensions
         /// placed on today's date, and a one-off uses the current year, because the year is not
         /// stored.
         /// </summary>
-        public static DateTime CronExpressionToDate(this string cronExpression, bool isReccurrent)
+        public static DateTime CronExpressionToDate(this string cronExpression, bool isRecurrent)
         {
             var items = cronExpression.Trim().Split(' ');
 
-            if (isReccurrent)
+            if (isRecurrent)
             {
                 var dateTimeOffset = new DateTimeOffset(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, int.Parse(items[1]), int.Parse(items[0]), 0, TimeSpan.Zero);
                 return dateTimeOffset.ToLocalTime().DateTime;

@@ -15,8 +15,8 @@ namespace VellaTec.Client.Services
         public async Task<ListFriendsResponse> ListFriendsAsync()
         {
             // Cached under the response type name, so the friend list is available offline.
-            var firendsResponse = await SendAsync<ListFriendsResponse>(HttpMethod.Get, "friend", null, nameof(ListFriendsResponse));
-            return firendsResponse;
+            var response = await SendAsync<ListFriendsResponse>(HttpMethod.Get, "friend", null, nameof(ListFriendsResponse));
+            return response;
         }
 
         /// <summary>
@@ -24,8 +24,8 @@ namespace VellaTec.Client.Services
         /// </summary>
         public async Task<CreateFriendRequestResponse> CreateFriendRequestAsync()
         {
-            var firendsResponse = await SendAsync<CreateFriendRequestResponse>(HttpMethod.Post, "friend");
-            return firendsResponse;
+            var response = await SendAsync<CreateFriendRequestResponse>(HttpMethod.Post, "friend");
+            return response;
         }
 
         public async Task<AcceptFriendRequestResponse> AcceptFriendRequestAsync(string token)
@@ -34,8 +34,8 @@ namespace VellaTec.Client.Services
             {
                 token
             };
-            var firendsResponse = await SendAsync<AcceptFriendRequestResponse>(HttpMethod.Put, "friend", request);
-            return firendsResponse;
+            var response = await SendAsync<AcceptFriendRequestResponse>(HttpMethod.Put, "friend", request);
+            return response;
         }
 
         public async Task<RevokeFriendResponse> RevokeFriendAsync(int relationshipId)

@@ -22,8 +22,8 @@ namespace VellaTec.Client.Services
             TemperatureUnit temperatureUnit = await preferenceService.GetTemperatureUnitAsync();
             DistanceUnit distanceUnit = await preferenceService.GetDistanceUnitAsync();
 
-            var firendsResponse = await SendAsync<MyOccurrencesResponse>(HttpMethod.Get, $"occurrence/my?temperatureUnit={temperatureUnit.ToString()}&distanceUnit={distanceUnit.ToString()}", null, $"{nameof(MyOccurrencesResponse)}-{temperatureUnit}-{distanceUnit}");
-            return firendsResponse;
+            var response = await SendAsync<MyOccurrencesResponse>(HttpMethod.Get, $"occurrence/my?temperatureUnit={temperatureUnit.ToString()}&distanceUnit={distanceUnit.ToString()}", null, $"{nameof(MyOccurrencesResponse)}-{temperatureUnit}-{distanceUnit}");
+            return response;
         }
 
         public async Task<WayOccurrenceDetails> GetOccurrenceAsync(int id, int? partitionId = null)

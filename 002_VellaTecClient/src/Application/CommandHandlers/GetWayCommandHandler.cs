@@ -17,7 +17,7 @@ namespace VellaTec.Client.Application.CommandHandlers
 
         public async Task<WayDetails> Handle(GetWayCommand request, CancellationToken cancellationToken)
         {
-            return await wayService.GetWayAsync(request.WayID, request.ParitionId);
+            return await wayService.GetWayAsync(request.WayID, request.PartitionId);
         }
     }
 }

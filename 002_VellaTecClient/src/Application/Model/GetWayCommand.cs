@@ -10,10 +10,10 @@ namespace VellaTec.Client.Application.Model
         public GetWayCommand(int wayID, int? partitionId = null)
         {
             WayID = wayID;
-            ParitionId = partitionId;
+            PartitionId = partitionId;
         }
 
         public int WayID { get; }
-        public int? ParitionId { get; }
+        public int? PartitionId { get; }
     }
 }

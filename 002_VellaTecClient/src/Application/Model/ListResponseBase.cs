@@ -6,7 +6,7 @@ namespace VellaTec.Client.Application.Model
     /// A list-shaped reply that also carries the success flag and error code. It starts as
     /// successful with no error.
     /// </summary>
-    public abstract class ListResponseBase<TITem> : List<TITem>, IResponse
+    public abstract class ListResponseBase<TItem> : List<TItem>, IResponse
     {
         public ListResponseBase()
         {
