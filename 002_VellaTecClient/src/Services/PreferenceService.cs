@@ -45,8 +45,8 @@ namespace VellaTec.Client.Services
                 }
             }
             // Only these three region codes get Fahrenheit; every other region gets Celsius.
-            var regionInfo = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpper();
-            switch(regionInfo)
+            var regionCode = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpper();
+            switch(regionCode)
             {
                 case "US":
                 case "LR":
@@ -73,8 +73,8 @@ namespace VellaTec.Client.Services
                 }
             }
 
-            var regionInfo = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpper();
-            switch (regionInfo)
+            var regionCode = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName.ToUpper();
+            switch (regionCode)
             {
                 case "US":
                 case "LR":

@@ -74,11 +74,11 @@ namespace VellaTec.Client.Services
         /// </summary>
         public async Task<ExploreStravaSegmentsResponse> ExploreSegmentsAsync(WayMode mode, Bounds bounds)
         {
-            var sw = CleanPositionParameter(bounds.Southwest.Latitude) + "," + CleanPositionParameter(bounds.Southwest.Longitude) + ",";
-            sw += CleanPositionParameter(bounds.Northeast.Latitude) + "," + CleanPositionParameter(bounds.Northeast.Longitude);
+            var boundsParameter = CleanPositionParameter(bounds.Southwest.Latitude) + "," + CleanPositionParameter(bounds.Southwest.Longitude) + ",";
+            boundsParameter += CleanPositionParameter(bounds.Northeast.Latitude) + "," + CleanPositionParameter(bounds.Northeast.Longitude);
             var sport = mode == WayMode.Cycling ? "riding" : "running";
 
-            var response = await this.SendAsync<ExploreStravaSegmentsResponse>(HttpMethod.Get, "segments/explore?bounds=" + sw + "&activity_type=" + sport, null, withAccessToken: true);
+            var response = await this.SendAsync<ExploreStravaSegmentsResponse>(HttpMethod.Get, "segments/explore?bounds=" + boundsParameter + "&activity_type=" + sport, null, withAccessToken: true);
             return response;
         }
         public async Task<ListStravaStarSegmentsResponse> ListStarSegmentsAsync()

@@ -148,8 +148,8 @@ namespace VellaTec.Client.Application.Model
         }
 
         /// <summary>
-        /// Moves radius meters from this point along the bearing with rhumb-line math. The name
-        /// radiusInKm actually holds an angular distance in radians: 1000 m gives about 0.000157.
+        /// Moves radius meters from this point along the bearing with rhumb-line math. The
+        /// angular distance is in radians: 1000 m gives about 0.000157.
         /// </summary>
         public GeoCoordinate GetPointFromCircle(double radius, Bearing bearing)
         {
@@ -165,7 +165,7 @@ namespace VellaTec.Client.Application.Model
                     return rad * 180 / Math.PI;
                 });
 
-            var radiusInKm = radius / 1000 / 6371d;
+            var angularDistance = radius / 1000 / 6371d;
 
             var lat = toRadians(Latitude);
             var lon = toRadians(Longitude);
@@ -173,7 +173,7 @@ namespace VellaTec.Client.Application.Model
             // The bearing enum's integer value is used as degrees.
             var brng = toRadians((int)bearing);
 
-            var lat2 = lat + radiusInKm * Math.Cos(brng);
+            var lat2 = lat + angularDistance * Math.Cos(brng);
 
             var dLat = lat2 - lat;
             var dPhi = Math.Log(
@@ -183,7 +183,7 @@ namespace VellaTec.Client.Application.Model
             // cos(lat) is used instead.
             var q = Math.Abs(dLat) > 0.0000000001 ? dLat / dPhi : Math.Cos(lat);
 
-            var dLon = radiusInKm * Math.Sin(brng) / q;
+            var dLon = angularDistance * Math.Sin(brng) / q;
 
             // check for some daft bugger going past the pole, normalise latitude if so
             if (Math.Abs(lat2) > Math.PI / 2)

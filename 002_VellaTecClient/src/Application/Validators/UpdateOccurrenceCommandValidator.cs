@@ -9,14 +9,14 @@ namespace VellaTec.Client.Application.Validators
         public UpdateOccurrenceCommandValidator()
         {
             RuleFor(command => command.OccurrenceDate)
-                .Must(HaveValidWayDate)
+                .Must(HaveValidOccurrenceDate)
                 .WithErrorCode(ErrorCode.WAY_CRON_INVALID.ToString());
         }
 
         /// <summary>
         /// The occurrence date is in Unix seconds and must be later than the current time.
         /// </summary>
-        private bool HaveValidWayDate(long occurrenceDate)
+        private bool HaveValidOccurrenceDate(long occurrenceDate)
         {
             return DateTimeOffset.FromUnixTimeSeconds(occurrenceDate).ToLocalTime() > DateTimeOffset.Now.ToLocalTime();
         }
