@@ -25,7 +25,7 @@ namespace VellaTec.Client.Extensions
             // matters.
             return new WeatherChartData
             {
-                Condition = (WeatherCondition)Enum.ToObject(typeof(WeatherCondition), weathers.Max(w => (int)w.Condition)),
+                Condition = (WeatherCondition)weathers.Max(w => (int)w.Condition),
                 Temperature = (int)weathers.Average(forecast => forecast.Temperature),
                 Humidity = (int)weathers.Average(forecast => forecast.Humidity),
                 Rain = (int)weathers.Average(forecast => forecast.Rain),
@@ -34,7 +34,7 @@ namespace VellaTec.Client.Extensions
                 Wind = (int)weathers.Average(forecast => forecast.Wind),
                 PrecipitationProbability = (int)weathers.Average(forecast => forecast.PrecipitationProbability),
                 Date = weathers.First().Date,
-                Warning = (WeatherWarningType)Enum.ToObject(typeof(WeatherWarningType), weathers.Max(w => (int)w.Warning)),
+                Warning = (WeatherWarningType)weathers.Max(w => (int)w.Warning),
                 IsHidden = weathers.First().IsHidden
             };
         }

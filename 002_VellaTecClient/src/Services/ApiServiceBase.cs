@@ -189,10 +189,7 @@ namespace VellaTec.Client.Services
         /// </summary>
         public virtual void Dispose()
         {
-            if (this != null)
-            { 
-                httpClient?.Dispose();              
-            }               
+            httpClient?.Dispose();
         }
     }
 }

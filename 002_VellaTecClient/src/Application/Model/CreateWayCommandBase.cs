@@ -15,7 +15,6 @@ namespace VellaTec.Client.Application.Model
             WayName = name;
             WayDescription = description;
             IsRecurrent = isRecurrent;
-            WayDuration = duration;
             // WayDate is local time; ToCronExpression converts it to UTC.
             WayDate = date;
             WayDuration = duration;
