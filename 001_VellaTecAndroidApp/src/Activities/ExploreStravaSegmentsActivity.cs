@@ -30,9 +30,7 @@ namespace VellaTec.AndroidApp.Activities
         {
             base.OnCreate(savedInstanceState);
 
-#pragma warning disable CS4014
             Analytics.TrackEvent("Load ExploreStravaSegmentsActivity");
-#pragma warning restore CS4014
         }
 
         /// <summary>

@@ -42,9 +42,9 @@ namespace VellaTec.AndroidApp.Activities
             // Overlays from an earlier load are removed first so reloading does not stack
             // duplicates.
             ClearMarkers();
-            foreach (var marker in this.polylineRoutes)
+            foreach (var polyline in this.polylineRoutes)
             {
-                marker.Value.Polyline.Remove();
+                polyline.Value.Polyline.Remove();
             }
             this.polylineRoutes.Clear();
 

@@ -52,14 +52,14 @@ namespace VellaTec.AndroidApp.Activities
             // was built from.
             var segment = this.response[e.Position];
 
-            var response = await (VellaTecApplication.Current.ExecuteCommandAsync(new GetStravaSegmentCommand(segment.Id)));
-            if (response.Success)
+            var segmentResponse = await (VellaTecApplication.Current.ExecuteCommandAsync(new GetStravaSegmentCommand(segment.Id)));
+            if (segmentResponse.Success)
             {
                 // Segments with no detailed polyline, or a failed fetch, quietly produce no
                 // directions, but the busy indicator is still hidden.
-                if (!string.IsNullOrEmpty(response.Map?.Polyline))
+                if (!string.IsNullOrEmpty(segmentResponse.Map?.Polyline))
                 {
-                    this.CreateDirection(segment.Name, response.Mode, response.Map.Polyline, segment.Distance);
+                    this.CreateDirection(segment.Name, segmentResponse.Mode, segmentResponse.Map.Polyline, segment.Distance);
                 }
             }
 

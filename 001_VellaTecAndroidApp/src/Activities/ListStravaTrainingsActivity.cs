@@ -41,9 +41,9 @@ namespace VellaTec.AndroidApp.Activities
         {
             // Earlier overlays are removed so a reload does not draw duplicates.
             ClearMarkers();
-            foreach (var marker in this.polylineActivities)
+            foreach (var polyline in this.polylineActivities)
             {
-                marker.Value.Polyline.Remove();
+                polyline.Value.Polyline.Remove();
             }
             this.polylineActivities.Clear();
 

@@ -59,17 +59,17 @@ namespace VellaTec.AndroidApp.Activities
             base.OnStart();
             // The silent result may already be cached; otherwise it arrives through the callback,
             // which hides the indicator shown below.
-            var opr = Auth.GoogleSignInApi.SilentSignIn(googleApiClient);
-            if (opr.IsDone)
+            var pendingResult = Auth.GoogleSignInApi.SilentSignIn(googleApiClient);
+            if (pendingResult.IsDone)
             {
-                GoogleSignInResult result = opr.Get() as GoogleSignInResult;
+                GoogleSignInResult result = pendingResult.Get() as GoogleSignInResult;
                 HandleSignInResult(result);
             }
             else
             {
                 ShowBusyIndicator();
 
-                opr.SetResultCallback(new SignInResultCallback { Activity = this });
+                pendingResult.SetResultCallback(new SignInResultCallback { Activity = this });
             }
         }
 
@@ -135,14 +135,13 @@ namespace VellaTec.AndroidApp.Activities
 
                 Analytics.TrackEvent("SignIn");
 
-                // The server auth code, not a client id, is what is sent to the backend.
-                string webApplicationClientId = result.SignInAccount.ServerAuthCode;
+                string serverAuthCode = result.SignInAccount.ServerAuthCode;
 
                 AuthenticateResponse response;
                 ShowBusyIndicator();
                 try
                 {
-                    var authCommand = new GAuthenticateCommand(webApplicationClientId);
+                    var authCommand = new GAuthenticateCommand(serverAuthCode);
                     response = await VellaTecApplication.Current.ExecuteCommandAsync(authCommand);
                 }
                 finally
@@ -186,13 +185,13 @@ namespace VellaTec.AndroidApp.Activities
             else
             {
                 //ATENÇÃO: Apenas para autenticação automática em testes
-                var serviceInfo = PackageManager.GetApplicationInfo(this.PackageName, Android.Content.PM.PackageInfoFlags.MetaData);
-                var metaData = serviceInfo.MetaData;
-                var testUSer = metaData?.GetString("com.rentetro.vellatec.test.username")?.Trim();
+                var appInfo = PackageManager.GetApplicationInfo(this.PackageName, Android.Content.PM.PackageInfoFlags.MetaData);
+                var metaData = appInfo.MetaData;
+                var testUser = metaData?.GetString("com.rentetro.vellatec.test.username")?.Trim();
                 var testPwd = metaData?.GetString("com.rentetro.vellatec.test.password")?.Trim();
-                if (!String.IsNullOrEmpty(testUSer) && !String.IsNullOrEmpty(testPwd))
+                if (!String.IsNullOrEmpty(testUser) && !String.IsNullOrEmpty(testPwd))
                 {
-                    var authCommand = new AuthenticateCommand(testUSer, testPwd);
+                    var authCommand = new AuthenticateCommand(testUser, testPwd);
                     var authResponse = await VellaTecApplication.Current.ExecuteCommandAsync(authCommand);
 
                     if(authResponse.Success)

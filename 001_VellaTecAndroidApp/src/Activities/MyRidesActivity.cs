@@ -281,8 +281,7 @@ namespace VellaTec.AndroidApp.Activities
 
                         StartActivity(intent);
                     }
-                    return
-                    ;
+                    return;
                 case Resource.Id.poppupShare:
                     return;
             }
@@ -335,11 +334,11 @@ namespace VellaTec.AndroidApp.Activities
 
         async void LoadRides()
         {
-            MyWaysResponse myWays;
+            MyWaysResponse myWaysResponse;
             ShowBusyIndicator();
             try
             {
-                myWays = await VellaTecApplication.Current.ExecuteCommandAsync<MyWaysResponse>(new GetMyWaysCommand());
+                myWaysResponse = await VellaTecApplication.Current.ExecuteCommandAsync<MyWaysResponse>(new GetMyWaysCommand());
             }
             finally
             {
@@ -348,9 +347,9 @@ namespace VellaTec.AndroidApp.Activities
           
             // The help panel shows only for a successful, empty result. On failure it is hidden
             // and the error code is reported, and the old adapter stays in place.
-            if (myWays.Success)
+            if (myWaysResponse.Success)
             {
-                if (myWays.Count > 0)
+                if (myWaysResponse.Count > 0)
                 {
                     helpLayout.Visibility = ViewStates.Gone;
                 }
@@ -361,13 +360,13 @@ namespace VellaTec.AndroidApp.Activities
                 
                 // A new adapter is created on every load. The long-click callback lets rows open
                 // the same popup menu as a long press on the list.
-                WaySummaryAdapter waySummaryAdapter = new WaySummaryAdapter(this, myWays, (position, view) => { ShowPoppupMenu(position, view); }, CurrentCulture);
+                WaySummaryAdapter waySummaryAdapter = new WaySummaryAdapter(this, myWaysResponse, (position, view) => { ShowPoppupMenu(position, view); }, CurrentCulture);
                 this.myWays.Adapter = waySummaryAdapter;
             }
             else
             {
                 helpLayout.Visibility = ViewStates.Gone;
-                VellaTecApplication.Current.NotifyError(myWays.ErrorCode);
+                VellaTecApplication.Current.NotifyError(myWaysResponse.ErrorCode);
             }
 
             // The pull-to-refresh spinner is stopped on both success and failure. It is not

@@ -18,7 +18,7 @@ namespace VellaTec.AndroidApp.Activities
     [Activity(ScreenOrientation = ScreenOrientation.Portrait)]
     public class NotificationActivity : ActivityBase
     {
-        private Switch switchDaliyNotif;
+        private Switch switchDailyNotif;
         private EditText cronDailyNotif;
         private String cronDailyExpression;
         private CheckBox checkboxDailyBadConditionOnly;
@@ -47,7 +47,7 @@ namespace VellaTec.AndroidApp.Activities
             // these lists and shows whatever they hold at that point.
             InitializeDelayArrays();
 
-            switchDaliyNotif = FindViewById<Switch>(Resource.Id.switchDaliyNotif);
+            switchDailyNotif = FindViewById<Switch>(Resource.Id.switchDaliyNotif);
 
             cronDailyNotif = FindViewById<EditText>(Resource.Id.cronDailyNotif);
             // Not focusable, so no keyboard opens; a tap opens the time and weekday pickers
@@ -58,10 +58,10 @@ namespace VellaTec.AndroidApp.Activities
             checkboxDailyBadConditionOnly = FindViewById<CheckBox>(Resource.Id.checkboxDailyBadConditionOnly);
             // Enabled state follows the switch's layout default here; once loaded settings set
             // Checked, the CheckedChange handler keeps the dependent controls in step.
-            cronDailyNotif.Enabled = switchDaliyNotif.Checked;
-            checkboxDailyBadConditionOnly.Enabled = switchDaliyNotif.Checked;
+            cronDailyNotif.Enabled = switchDailyNotif.Checked;
+            checkboxDailyBadConditionOnly.Enabled = switchDailyNotif.Checked;
 
-            switchDaliyNotif.CheckedChange += (s, a) => 
+            switchDailyNotif.CheckedChange += (s, a) => 
             {
                 cronDailyNotif.Enabled = a.IsChecked;
                 checkboxDailyBadConditionOnly.Enabled = a.IsChecked;
@@ -151,7 +151,7 @@ namespace VellaTec.AndroidApp.Activities
             if (notificationSettings.OccurrenceStartingSettings is null) notificationSettings.OccurrenceStartingSettings = new OccurrenceStartingNotificationSettings();
             if (notificationSettings.WayBadConditionSettings is null) notificationSettings.WayBadConditionSettings = new WayBadConditionNotificationSettings();
 
-            switchDaliyNotif.Checked = notificationSettings.DailyNotificationSettings.Enable;
+            switchDailyNotif.Checked = notificationSettings.DailyNotificationSettings.Enable;
 
             checkboxDailyBadConditionOnly.Checked = notificationSettings.DailyNotificationSettings.NotifyOnlyIfBadWeatherCondition;
 
@@ -225,7 +225,7 @@ namespace VellaTec.AndroidApp.Activities
         {
             // Picking is ignored while daily alerts are off, matching the disabled state of the
             // field.
-            if (!switchDaliyNotif.Checked) return;
+            if (!switchDailyNotif.Checked) return;
 
             // Two steps: the time is picked first, then the weekdays, and the expression changes
             // only when the weekday picker returns. Cancelling either step keeps the previous
@@ -251,7 +251,7 @@ namespace VellaTec.AndroidApp.Activities
 
             // Values of disabled sections are still saved, so the chosen time and delays are kept
             // for when the switch is turned on again.
-            notificationSettings.DailyNotificationSettings.Enable = switchDaliyNotif.Checked;
+            notificationSettings.DailyNotificationSettings.Enable = switchDailyNotif.Checked;
             notificationSettings.DailyNotificationSettings.CronExpression = cronDailyExpression;
             notificationSettings.DailyNotificationSettings.NotifyOnlyIfBadWeatherCondition = checkboxDailyBadConditionOnly.Checked;
 

@@ -237,12 +237,12 @@ namespace VellaTec.AndroidApp.Activities
                     var weatherBitmapResourceId = currentWeather.Condition.GetWeatherImageRessourceId(false);
                     marker.SetIcon(GetWeatherBitmap(weatherBitmapResourceId, timeText));
 
-                    var goggleMapMarker = googleMap.AddMarker(marker);
+                    var googleMapMarker = googleMap.AddMarker(marker);
 
-                    markers.Add(goggleMapMarker);
+                    markers.Add(googleMapMarker);
                     // The weather is keyed by the marker id so a tap can find its forecast; wind
                     // markers are left out here, so tapping one opens no popup.
-                    weatherMarkers.Add(goggleMapMarker.Id, currentWeather);
+                    weatherMarkers.Add(googleMapMarker.Id, currentWeather);
 
                     // Wind markers go only on the first step of a round trip, or on every step but
                     // the last of a one-way ride, so the arrival point carries weather without
@@ -289,9 +289,9 @@ namespace VellaTec.AndroidApp.Activities
                             // direction.
                             windMarker.SetRotation(currentWeather.GetWindDirection());
 
-                            var windGoggleMapMarker = googleMap.AddMarker(windMarker);
+                            var windGoogleMapMarker = googleMap.AddMarker(windMarker);
 
-                            markers.Add(windGoggleMapMarker);
+                            markers.Add(windGoogleMapMarker);
                         }
 
                         // A step with no distance adds 0, so a sum at zero stays there and the next

@@ -197,8 +197,8 @@ namespace VellaTec.AndroidApp.Activities
 
             placeAutoComplete.ClearFocus();
 
-            var place = placeAdapter.GetItem(e.Position);
-            await SelectPlace(place.Longitude, place.Latitude);
+            var address = placeAdapter.GetItem(e.Position);
+            await SelectPlace(address.Longitude, address.Latitude);
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace VellaTec.AndroidApp.Activities
             var response = await VellaTec.Client.VellaTecApplication.Current.ExecuteCommandAsync(new GetPublicWaysCommand(WayMode, WayVisibility, place.Location, RADIUS));
             if (response.Success)
             {
-                int rideColorCount = 0;
+                int rideColorIndex = 0;
                 foreach (var way in response)
                 {
                     // Ways without encoded points are skipped entirely. The First and Last calls
@@ -313,20 +313,20 @@ namespace VellaTec.AndroidApp.Activities
                         // there are three colours, so the fourth drawn route gets the first colour
                         // again. Only routes with points advance the counter, so skipped ways do
                         // not leave gaps in the sequence.
-                        if (rideColorCount >= rideColors.Count)
+                        if (rideColorIndex >= rideColors.Count)
                         {
-                            rideColorCount = 0;
+                            rideColorIndex = 0;
                         }
 
                         var wayPoints = GeoCoordinate.DecodePoints(way.EncodedPoints);
-                        var line = googleMap.AddPolyline(wayPoints, true, rideColors[rideColorCount]);
+                        var line = googleMap.AddPolyline(wayPoints, true, rideColors[rideColorIndex]);
                         // The key is the map's polyline id, which is what PolylineClick reports.
                         // This is how a tapped line is mapped back to the way id and partition id
                         // needed to load its summary.
                         polylineRides.Add(line.Id, (line, way.WayID, way.PartitionID));
                         markers.Add(googleMap.AddMarker(wayPoints.First(), Resource.Drawable.map_icon_start));
                         markers.Add(googleMap.AddMarker(wayPoints.Last(), Resource.Drawable.map_icon_end));
-                        ++rideColorCount;
+                        ++rideColorIndex;
                     }
                 }
 
@@ -449,7 +449,7 @@ namespace VellaTec.AndroidApp.Activities
             this.popupWindow = new PopupWindow(poppupView, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             // Elevation is only available from API 21 onward, so older devices show the popup
             // without a shadow.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 this.popupWindow.Elevation = 5;
             }

@@ -86,10 +86,7 @@ namespace VellaTec.AndroidApp.Activities
 
             SetContentView(Resource.Layout.activity_direction_set_map);
 
-#pragma warning disable CS4014
-            // The returned task is not awaited, which is why the CS4014 warning is suppressed.
             Analytics.TrackEvent("Load SetDirectionFromMapActivity");
-#pragma warning restore CS4014
 
 
             var mapFragment = (Android.Gms.Maps.SupportMapFragment)SupportFragmentManager.FindFragmentById(Resource.Id.map);
@@ -166,7 +163,7 @@ namespace VellaTec.AndroidApp.Activities
         {
             // Every mode button shares this handler and is told apart by view id; an unknown id
             // falls back to Bike.
-            var viewId = ((View)(FloatingActionButton)sender).Id;
+            var viewId = ((View)sender).Id;
             switch (viewId)
             {
                 case Resource.Id.btnBike:

@@ -62,7 +62,7 @@ namespace VellaTec.AndroidApp.Activities
         {
             // Channel creation runs on every resume; recreating an existing channel id keeps the
             // user's own settings for it.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
             {
                 // Notification channels are new in API 26 (and not a part of the
                 // support library). There is no need to create a notification
