@@ -13,7 +13,7 @@ namespace VellaTec.AndroidApp.Dialogs
     {
         static readonly int[] distances = { 0, 100, 200, 500, 1000 };
 
-        public WayPrivcacyDialog(Context context, ValueTuple<int, int> privacyDistances, Action<ValueTuple<int, int>> setAction) : base(context)
+        public WayPrivcacyDialog(Context context, (int, int) privacyDistances, Action<(int, int)> setAction) : base(context)
         {
             SetContentView(Resource.Layout.dialog_way_privacy);
             var labels = distances.Select(d => d + " m").ToList();

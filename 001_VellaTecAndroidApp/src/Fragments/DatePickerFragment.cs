@@ -19,12 +19,12 @@ namespace VellaTec.AndroidApp.Fragments
         /// Defaults to an empty delegate, but the constructor overwrites it with the caller's
         /// action, even when that is null.
         /// </summary>
-        private readonly Action<DateTime> timeSelectedHandler = delegate { };
+        private readonly Action<DateTime> dateSelectedHandler = delegate { };
 
-        public DatePickerFragment(DateTime currentValue, Action<DateTime> onTimeSelected)
+        public DatePickerFragment(DateTime currentValue, Action<DateTime> onDateSelected)
         {
             this.currentValue = currentValue;            
-            timeSelectedHandler = onTimeSelected;
+            dateSelectedHandler = onDateSelected;
         }
 
         // Android recreates a shown dialog fragment through this constructor after a rotation or a
@@ -52,7 +52,7 @@ namespace VellaTec.AndroidApp.Fragments
         // The time of day of currentValue is kept.
         public void OnDateSet(DatePicker view, int year, int month, int dayOfMonth)
         {
-            timeSelectedHandler(new DateTime(year, month + 1, dayOfMonth, currentValue.Hour, currentValue.Minute, 0));
+            dateSelectedHandler(new DateTime(year, month + 1, dayOfMonth, currentValue.Hour, currentValue.Minute, 0));
         }
     }
 }

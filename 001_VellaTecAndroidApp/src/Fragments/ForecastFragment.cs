@@ -31,7 +31,7 @@ namespace VellaTec.AndroidApp.Fragments
         SfChart chart;
         CardView conditionView;
         ForecastChartType chartType;
-        bool isConditionHidded;
+        bool isConditionHidden;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -48,7 +48,7 @@ namespace VellaTec.AndroidApp.Fragments
             if (!isPremium)
             {
                 chartType = ForecastChartType.ShortRange;
-                tabLayout.GetTabAt(1).Select();
+                tabLayout.GetTabAt((int)ForecastChartType.ShortRange).Select();
             }
             tabLayout.TabSelected += TabLayout_TabSelected;
             tabLayout.TabReselected += TabLayout_TabReselected;
@@ -82,7 +82,7 @@ namespace VellaTec.AndroidApp.Fragments
         {
             if (!isPremium && chartType != ForecastChartType.ShortRange)
             {
-                tabLayout.GetTabAt(1).Select();
+                tabLayout.GetTabAt((int)ForecastChartType.ShortRange).Select();
                 new AlertDialog.Builder(Activity)
                     .SetTitle(Resource.String.warning)
                     .SetMessage(Resource.String.upToDateData)
@@ -254,7 +254,7 @@ namespace VellaTec.AndroidApp.Fragments
             chart.Series.Add(probabilitySeries);
             // Temperature uses its own axis padded 2 below and 5 above. For example, 10–20 gives
             // an axis of 8–25.
-            var temperationSeries = new FastLineSeries()
+            var temperatureSeries = new FastLineSeries()
             {
                 Color = Android.Graphics.Color.LightSalmon,
                 ItemsSource = datas,
@@ -264,7 +264,7 @@ namespace VellaTec.AndroidApp.Fragments
                 {
                     ShowLabel = false
                 },
-                Label = temperationAbbreviation,
+                Label = temperatureAbbreviation,
                 TooltipEnabled = false,
                 DataPointSelectionEnabled = false,
                 StrokeWidth = 1,
@@ -277,7 +277,7 @@ namespace VellaTec.AndroidApp.Fragments
                     ShowMinorGridLines = false
                 }
             };
-            chart.Series.Add(temperationSeries);
+            chart.Series.Add(temperatureSeries);
             var cloudsSeries = new SplineAreaSeries()
             {
                 Color = Android.Graphics.Color.ParseColor("#30C0C0C0"),
@@ -347,7 +347,7 @@ namespace VellaTec.AndroidApp.Fragments
             if (conditionView == null)
                 return;
             // Remembered so a tap on a masked condition card opens the subscription offer.
-            isConditionHidded = isHidden;
+            isConditionHidden = isHidden;
             WeatherConditionView.BuildWeatherConditionView(conditionView,
                                      Activity,
                                      place.Name,
@@ -361,7 +361,7 @@ namespace VellaTec.AndroidApp.Fragments
 
         private void ConditionView_Click(object sender, EventArgs e)
         {
-            if (isConditionHidded)
+            if (isConditionHidden)
             {
                 var intent = new Intent(Activity, typeof(SubsriptionActivity));
                 StartActivity(intent);

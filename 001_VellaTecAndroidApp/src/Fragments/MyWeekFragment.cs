@@ -39,7 +39,7 @@ namespace VellaTec.AndroidApp.Fragments
         private DrawerLayout filterDrawer;
         private RelativeLayout layoutButtons;
         private MyWeekFilter filter;
-        private Spinner spinnnerWays;
+        private Spinner spinnerWays;
         private Spinner spinnerAlerts;
         private bool isPremium;
 
@@ -73,7 +73,7 @@ namespace VellaTec.AndroidApp.Fragments
             filterDrawer.DrawerClosed += this.FilterDrawer_DrawerClosed;
 
             view.FindViewById<ImageView>(Resource.Id.btn_remove_filters).Click += RemoveFiltersButton_Click;
-            this.spinnnerWays = view.FindViewById<Spinner>(Resource.Id.spinner_ways);
+            this.spinnerWays = view.FindViewById<Spinner>(Resource.Id.spinner_ways);
             this.spinnerAlerts = view.FindViewById<Spinner>(Resource.Id.spinner_alerts);
 
             // Restores the persisted filter synchronously. It must run before LoadWeek, which
@@ -296,7 +296,7 @@ namespace VellaTec.AndroidApp.Fragments
             // Only checked items become filter values. Alert IDs map back to WeatherWarningType
             // because the alert entries were built from those enum values cast to int. Until a
             // load has built the spinners, the saved filter stays as it is.
-            var wayFilters = ((EntityFilterAdapter)this.spinnnerWays.Adapter)?.Items.Where(i => i.Checked).Select(i => i.ID).ToList() ?? this.filter.WayIds;
+            var wayFilters = ((EntityFilterAdapter)this.spinnerWays.Adapter)?.Items.Where(i => i.Checked).Select(i => i.ID).ToList() ?? this.filter.WayIds;
 
             var alertFilters = ((EntityFilterAdapter)this.spinnerAlerts.Adapter)?.Items.Where(i => i.Checked).Select(i => (WeatherWarningType)i.ID).ToList() ?? this.filter.Alerts;
 
@@ -310,7 +310,7 @@ namespace VellaTec.AndroidApp.Fragments
             // The drawer-closed handler saves what the spinners have checked, so they are cleared
             // before the drawer is closed. The reload then rebuilds both spinners with nothing
             // checked.
-            foreach (var spinner in new[] { this.spinnnerWays, this.spinnerAlerts })
+            foreach (var spinner in new[] { this.spinnerWays, this.spinnerAlerts })
                 ((EntityFilterAdapter)spinner.Adapter)?.Items.ForEach(i => i.Checked = false);
             this.filterDrawer.CloseDrawer((int)Android.Views.GravityFlags.End);
             await this.filter.Reset();
@@ -322,7 +322,7 @@ namespace VellaTec.AndroidApp.Fragments
             // LoadWeek is async void, so callers never await it and several loads can overlap.
             // Each load replaces the adapters, so the one that finishes last decides what the
             // screen shows.
-            this?.MeltevelActivityBase?.ShowBusyIndicator();
+            MeltevelActivityBase?.ShowBusyIndicator();
 
             MyOccurrencesResponse response = null;
 
@@ -332,7 +332,7 @@ namespace VellaTec.AndroidApp.Fragments
             }
             finally
             {
-                this?.MeltevelActivityBase?.HideBusyIndicator();
+                MeltevelActivityBase?.HideBusyIndicator();
             }
 
             if (response != null && response.Success)
@@ -356,7 +356,7 @@ namespace VellaTec.AndroidApp.Fragments
                                 Name = g.First().WayName,
                                 Checked = filter.WayIds.Contains(g.Key)
                             }).ToList(), Resource.String.text_label_filters_ways);
-                    this.spinnnerWays.Adapter = wayFilters;
+                    this.spinnerWays.Adapter = wayFilters;
 
                     var alertFilters = new EntityFilterAdapter(this.Activity, new List<EntityFilterAdapter.EntityFilter>
                     {

@@ -77,7 +77,7 @@ namespace VellaTec.AndroidApp.Fragments
 
         #endregion
 
-        #region Lyfecycle
+        #region Lifecycle
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
@@ -217,10 +217,10 @@ namespace VellaTec.AndroidApp.Fragments
                 // The minimum is taken before any point is flattened. An empty list makes Min
                 // throw.
                 var minHourlyTemperature = datas.Min((WeatherChartData d) => d.Temperature);
-                int cptPremium = 0;
+                int pointIndex = 0;
                 datas.ForEach((d) =>
                 {
-                    if (cptPremium > 2)
+                    if (pointIndex > 2)
                     {
                         d.IsHidden = true;
                         d.PrecipitationProbability = 0;
@@ -228,7 +228,7 @@ namespace VellaTec.AndroidApp.Fragments
                         d.Clouds = 0;
                         d.Temperature = minHourlyTemperature;
                     }
-                    cptPremium++;
+                    pointIndex++;
                 });
             }
 
@@ -308,7 +308,7 @@ namespace VellaTec.AndroidApp.Fragments
 
             // Padding of -2 and +5 keeps the line away from the chart edges. For example,
             // temperatures from 10 to 18 give an axis from 8 to 23.
-            var temperatureYAXis = new NumericalAxis
+            var temperatureYAxis = new NumericalAxis
             {
                 Minimum = datas.OrderBy(data => data.Temperature).First().Temperature - 2,
                 Maximum = datas.OrderBy(data => data.Temperature).Last().Temperature + 5,
@@ -322,9 +322,9 @@ namespace VellaTec.AndroidApp.Fragments
             temperatureSeries.ItemsSource = datas;
             temperatureSeries.XBindingPath = "Date";
             temperatureSeries.YBindingPath = "Temperature";
-            temperatureSeries.YAxis = temperatureYAXis;
+            temperatureSeries.YAxis = temperatureYAxis;
             temperatureSeries.DataMarker.ShowLabel = false;
-            temperatureSeries.Label = temperationAbbreviation;
+            temperatureSeries.Label = temperatureAbbreviation;
             temperatureSeries.TooltipEnabled = false;
             temperatureSeries.DataPointSelectionEnabled = false;
             temperatureSeries.StrokeWidth = 1;
@@ -345,21 +345,21 @@ namespace VellaTec.AndroidApp.Fragments
                 ShowMajorGridLines = false,
                 ShowMinorGridLines = false,
             };
-            var rainSerie = new SplineAreaSeries();
-            rainSerie.Color = Android.Graphics.Color.ParseColor("#30000CBF");
-            rainSerie.ItemsSource = datas;
-            rainSerie.XBindingPath = "Date";
-            rainSerie.YBindingPath = "Rain";
-            rainSerie.DataMarker.ShowLabel = false;
-            rainSerie.Label = precipitationIntensityAbbreviation;
-            rainSerie.YAxis = rainYAxis;
-            rainSerie.TooltipEnabled = false;
-            rainSerie.ShowTrackballInfo = false;
-            rainSerie.DataPointSelectionEnabled = false;
-            rainSerie.StrokeWidth = 1;
-            rainSerie.Visibility = Com.Syncfusion.Charts.Visibility.Collapsed;
+            var rainSeries = new SplineAreaSeries();
+            rainSeries.Color = Android.Graphics.Color.ParseColor("#30000CBF");
+            rainSeries.ItemsSource = datas;
+            rainSeries.XBindingPath = "Date";
+            rainSeries.YBindingPath = "Rain";
+            rainSeries.DataMarker.ShowLabel = false;
+            rainSeries.Label = precipitationIntensityAbbreviation;
+            rainSeries.YAxis = rainYAxis;
+            rainSeries.TooltipEnabled = false;
+            rainSeries.ShowTrackballInfo = false;
+            rainSeries.DataPointSelectionEnabled = false;
+            rainSeries.StrokeWidth = 1;
+            rainSeries.Visibility = Com.Syncfusion.Charts.Visibility.Collapsed;
 
-            chart.Series.Add(rainSerie);
+            chart.Series.Add(rainSeries);
 
             #endregion
 
@@ -440,15 +440,15 @@ namespace VellaTec.AndroidApp.Fragments
         /// </summary>
         protected override async Task PlaceLoaded()
         {
-            int cpt = 0;
+            int pollCount = 0;
             while (googleMap == null)
             {
                 await Task.Delay(500);
-                if (cpt > 10)
+                if (pollCount > 10)
                 {
                     break;
                 }
-                cpt++;
+                pollCount++;
             }
 
             if (googleMap == null)

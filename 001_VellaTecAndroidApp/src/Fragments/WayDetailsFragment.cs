@@ -35,7 +35,7 @@ namespace VellaTec.AndroidApp.Fragments
         private EditText txtWayDuration;
         private EditText txtWayVisibility;
         private ImageView imgWayMode;
-        private Switch isActiveSwtich;
+        private Switch isActiveSwitch;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -51,14 +51,14 @@ namespace VellaTec.AndroidApp.Fragments
             txtWayDate.Focusable = false;
             txtWayVisibility = view.FindViewById<EditText>(Resource.Id.txt_wayVisibility);
             txtWayVisibility.Focusable = false;
-            isActiveSwtich = view.FindViewById<Switch>(Resource.Id.isActive);
+            isActiveSwitch = view.FindViewById<Switch>(Resource.Id.isActive);
             imgWayMode = view.FindViewById<ImageView>(Resource.Id.modalities_list_icon);
 
             // Starts loading without waiting; the save handler is attached next, and does nothing
             // while way is not loaded.
             LoadWay();            
             Button button = view.FindViewById<Button>(Resource.Id.btn_updateWay);
-            button.Click += CreateWayButton_Click;
+            button.Click += UpdateWayButton_Click;
 
             return view;
         }        
@@ -136,7 +136,7 @@ namespace VellaTec.AndroidApp.Fragments
             txtWayDuration.Text = TimeSpan.FromSeconds(way.Duration).DisplayWayDuration(Activity);
             txtWayDuration.Click += SetDuration;
             txtWayDuration.Clickable = true;
-            isActiveSwtich.Checked = IsWayActive;
+            isActiveSwitch.Checked = IsWayActive;
             DisplayWayDate();
             // Only itinerary rides show and edit visibility; other types keep whatever the server
             // returned.
@@ -244,7 +244,7 @@ namespace VellaTec.AndroidApp.Fragments
         /// Sends every field of the form to the server; the active state comes from the switch at
         /// the moment of the tap. Nothing is sent before the ride has loaded.
         /// </summary>
-        private async void CreateWayButton_Click(object sender, EventArgs e)
+        private async void UpdateWayButton_Click(object sender, EventArgs e)
         {
             if (way?.Success != true)
                 return;
@@ -253,7 +253,7 @@ namespace VellaTec.AndroidApp.Fragments
             try
             {
                 Analytics.TrackEvent("Update Ride");
-                response = await VellaTecApplication.Current.ExecuteCommandAsync(new UpdateWayCommand(WayID, txtWayName.Text, txtWayDescription.Text, WayDate, WayDuration, WayVisibility, way.DepartureDistancePrivacy, way.ArrivalDistancePrivacy, isActiveSwtich.Checked, IsWayRecurrent, WayRecurrenceDays));
+                response = await VellaTecApplication.Current.ExecuteCommandAsync(new UpdateWayCommand(WayID, txtWayName.Text, txtWayDescription.Text, WayDate, WayDuration, WayVisibility, way.DepartureDistancePrivacy, way.ArrivalDistancePrivacy, isActiveSwitch.Checked, IsWayRecurrent, WayRecurrenceDays));
             }
             catch (Exception)
             {

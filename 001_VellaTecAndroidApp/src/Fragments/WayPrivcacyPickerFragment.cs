@@ -18,10 +18,10 @@ namespace VellaTec.AndroidApp.Fragments
         /// Item1 is the departure distance and Item2 the arrival distance, the order
         /// WayDetailsFragment uses for both reading and writing.
         /// </summary>
-        private readonly ValueTuple<int, int> privacyDistances;
-        private readonly Action<ValueTuple<int, int>> setAction;
+        private readonly (int, int) privacyDistances;
+        private readonly Action<(int, int)> setAction;
 
-        public WayPrivcacyPickerFragment(ValueTuple<int, int> privacyDistances, Action<ValueTuple<int, int>> setAction)
+        public WayPrivcacyPickerFragment((int, int) privacyDistances, Action<(int, int)> setAction)
         {
             this.privacyDistances = privacyDistances;
             this.setAction = setAction;

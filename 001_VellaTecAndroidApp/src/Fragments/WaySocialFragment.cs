@@ -57,12 +57,12 @@ namespace VellaTec.AndroidApp.Fragments
         private async void LoadDatas()
         {                        
             MeltevelActivityBase?.ShowBusyIndicator();            
-            ListFriendsResponse myFriendresponse;
+            ListFriendsResponse friendsResponse;
             WayDetails way;
             try
             {
-                myFriendresponse = await VellaTecApplication.Current.ExecuteCommandAsync(new ListFriendsCommand());
-                if (myFriendresponse.Success)
+                friendsResponse = await VellaTecApplication.Current.ExecuteCommandAsync(new ListFriendsCommand());
+                if (friendsResponse.Success)
                 {
                     way = await VellaTecApplication.Current.ExecuteCommandAsync(new GetWayCommand(WayID));
                 }
@@ -77,9 +77,9 @@ namespace VellaTec.AndroidApp.Fragments
             }
 
             // Help appears only when the loads succeed and the friend list is empty or null.
-            if (myFriendresponse.Success && way.Success)
+            if (friendsResponse.Success && way.Success)
             {
-                friends = myFriendresponse.Friends;
+                friends = friendsResponse.Friends;
                 memberRelationshipIds = way.MemberRelationshipIds;
                 // A null or empty list leaves the adapter unchanged and shows the help layout.
                 if (friends?.Count > 0)
@@ -95,7 +95,7 @@ namespace VellaTec.AndroidApp.Fragments
             else
             {
                 helpLayout.Visibility = ViewStates.Gone;
-                VellaTecApplication.Current.NotifyError(myFriendresponse.Success ? way.ErrorCode : myFriendresponse.ErrorCode);
+                VellaTecApplication.Current.NotifyError(friendsResponse.Success ? way.ErrorCode : friendsResponse.ErrorCode);
             }
             // Also stops the pull-to-refresh spinner when this load was started from the initial
             // view rather than a swipe.

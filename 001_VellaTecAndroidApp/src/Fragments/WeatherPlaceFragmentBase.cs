@@ -21,7 +21,7 @@ namespace VellaTec.AndroidApp.Fragments
         protected WeatherPlace weatherPlace;
         // Chart series labels.
         protected string precipitationProbAbbreviation;
-        protected string temperationAbbreviation;
+        protected string temperatureAbbreviation;
         protected string cloudAbbreviation;
         protected string precipitationIntensityAbbreviation;
         AutoCompleteTextView placeAutoComplete;
@@ -37,7 +37,7 @@ namespace VellaTec.AndroidApp.Fragments
             isPremium = VellaTecApplication.Current.IsPremiumAsync().Result;
 
             precipitationProbAbbreviation = Resources.GetString(Resource.String.abbreviation_precipitation_probability);
-            temperationAbbreviation = Resources.GetString(Resource.String.abbreviation_temperature);
+            temperatureAbbreviation = Resources.GetString(Resource.String.abbreviation_temperature);
             cloudAbbreviation = Resources.GetString(Resource.String.abbreviation_clouds);
             precipitationIntensityAbbreviation = Resources.GetString(Resource.String.abbreviation_precipitation_intensity);
 
