@@ -66,11 +66,11 @@ namespace VellaTec.AndroidApp.Adapters
 			if (constraint == null) return null;
 
 			var results = new FilterResults();
-			var cons = constraint.ToString();
+			var query = constraint.ToString();
 
 			// The geocoder is called only for more than 3 characters and with network access;
 			// otherwise the result is empty.
-			if (cons.Length > 3 && VellaTecApplication.Current.HasNetworkAccess())
+			if (query.Length > 3 && VellaTecApplication.Current.HasNetworkAccess())
 			{
 				var addresses = new List<Address>();
 
@@ -78,7 +78,7 @@ namespace VellaTec.AndroidApp.Adapters
 				{
 					// Up to 10 matches, keeping only those with coordinates. Geocoder errors give
 					// an empty list.
-					addresses = geoCoder.GetFromLocationName(cons, 10).Where(address => address.HasLatitude && address.HasLongitude).ToList();
+					addresses = geoCoder.GetFromLocationName(query, 10).Where(address => address.HasLatitude && address.HasLongitude).ToList();
 				}
 				catch { }
 
@@ -112,7 +112,7 @@ namespace VellaTec.AndroidApp.Adapters
 
 			var objects = (Java.Lang.Object[])results.Values;
 			for (int i = 0; i < objects.Length; i++)
-				addresses.Add(objects.GetValue(i) as Address);
+				addresses.Add(objects[i] as Address);
 
 			// Empty results leave the previous suggestions in place rather than clearing them.
 			if (addresses.Count > 0)

@@ -25,9 +25,9 @@ namespace VellaTec.AndroidApp.Controls
 
 		public Tile GetTile(int x, int y, int zoom)
 		{
-			var tileData = $"{x}-{y}-{zoom}";
+			var key = $"{x}-{y}-{zoom}";
 			// Tiles without an entry return null, so the map draws nothing there.
-			if (Tiles.ContainsKey(tileData)) return Tiles[tileData];
+			if (Tiles.ContainsKey(key)) return Tiles[key];
 
 			return null;
 		}

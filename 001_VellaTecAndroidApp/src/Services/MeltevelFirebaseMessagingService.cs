@@ -85,7 +85,7 @@ namespace VellaTec.AndroidApp.Services
 
         private async void SendDailyNotification(DailyNotification notification)
         {
-            var culture = VellaTecApplication.Current.Resolve<IPreferenceService>();
+            var preferenceService = VellaTecApplication.Current.Resolve<IPreferenceService>();
             var ressource = ApplicationContext.SetLanguageResources();
             
             // A deserialized body may be null if the payload is the JSON null, which would throw
@@ -103,10 +103,10 @@ namespace VellaTec.AndroidApp.Services
             }
             var conditionText = ressource.GetString(notification.WeatherCondition.GetWeatherStringRessourceId());
 
-            var temperatureUnit = await culture.GetTemperatureUnitAsync();
+            var temperatureUnit = await preferenceService.GetTemperatureUnitAsync();
             // The temperature arrives in Celsius and is converted only for Fahrenheit users; both
             // are truncated, e.g. 21.7 °C gives "21 °C" or "71 °F".
-            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);;
+            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);
 
             if (temperatureUnit == TemperatureUnit.Fahrenheit)
             {
@@ -122,7 +122,7 @@ namespace VellaTec.AndroidApp.Services
 
          private async void SendOccurrenceStartingNotification(OccurrenceStartingNotification notification)
         {
-            var culture = VellaTecApplication.Current.Resolve<IPreferenceService>();
+            var preferenceService = VellaTecApplication.Current.Resolve<IPreferenceService>();
             var ressource = ApplicationContext.SetLanguageResources();
 
             var startText = ressource.GetString(Resource.String.proposition_ride_starting);
@@ -134,8 +134,8 @@ namespace VellaTec.AndroidApp.Services
             var title = notification.WayName + " " + startText + " " + startDate.ToTimeStringLocal(Thread.CurrentThread.CurrentCulture);
             var conditionText = ressource.GetString(notification.WeatherCondition.GetWeatherStringRessourceId());
 
-            var temperatureUnit = await culture.GetTemperatureUnitAsync();
-            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);;
+            var temperatureUnit = await preferenceService.GetTemperatureUnitAsync();
+            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);
 
             if (temperatureUnit == TemperatureUnit.Fahrenheit)
             {
@@ -149,7 +149,7 @@ namespace VellaTec.AndroidApp.Services
 
          private async void SendWayBadConditionNotification(WayBadConditionNotification notification)
         {
-            var culture = VellaTecApplication.Current.Resolve<IPreferenceService>();
+            var preferenceService = VellaTecApplication.Current.Resolve<IPreferenceService>();
             var ressource = ApplicationContext.SetLanguageResources();
 
             var startText = ressource.GetString(Resource.String.proposition_ride_starting);
@@ -160,8 +160,8 @@ namespace VellaTec.AndroidApp.Services
             var title = string.Format(ressource.GetString(Resource.String.notification_title_for_way_badcondition), startDate.ToDateStringLocal(Thread.CurrentThread.CurrentCulture),  startDate.ToTimeStringLocal(Thread.CurrentThread.CurrentCulture));
             var conditionText = ressource.GetString(notification.WeatherCondition.GetWeatherStringRessourceId());
 
-            var temperatureUnit = await culture.GetTemperatureUnitAsync();
-            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);;
+            var temperatureUnit = await preferenceService.GetTemperatureUnitAsync();
+            var temperatureText = string.Format("{0} °C", (int)notification.Temperature);
 
             if (temperatureUnit == TemperatureUnit.Fahrenheit)
             {
@@ -175,7 +175,7 @@ namespace VellaTec.AndroidApp.Services
 
         private void SendGlobalMessageNotification(GolbalMessageNotification notification)
         {
-            var culture = VellaTecApplication.Current.Resolve<IPreferenceService>();
+            var preferenceService = VellaTecApplication.Current.Resolve<IPreferenceService>();
             var ressource = ApplicationContext.SetLanguageResources();
 
             // Only the English title and text are used; the culture lookup does not change them.

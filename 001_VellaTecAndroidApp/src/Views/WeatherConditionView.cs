@@ -227,7 +227,7 @@ namespace VellaTec.AndroidApp.Views
             {
                 // The navigation arrow is drawn into a 25x25 bitmap and rotated to the wind
                 // direction; if no bitmap is produced, the previous image stays.
-                var image = GeBitmap(context, Resource.Drawable.ic_round_navigation_24, 25, weather.GetWindDirection());
+                var image = GetBitmap(context, Resource.Drawable.ic_round_navigation_24, 25, weather.GetWindDirection());
                 if (image != null)
                 {
                     windImgView.SetImageBitmap(image);
@@ -408,7 +408,7 @@ namespace VellaTec.AndroidApp.Views
         /// size, then returns a rotated copy. The rotation is in degrees and is applied about the
         /// point (100, 100), not the bitmap centre.
         /// </summary>
-        private static Bitmap GeBitmap(Context context, int resourceId, int size, float rotate)
+        private static Bitmap GetBitmap(Context context, int resourceId, int size, float rotate)
         {
             
             // AppCompatResources is used so that vector drawables also load on older API levels.
