@@ -1,8 +1,8 @@
 #!/usr/bin/env python3
-"""Regenerates 001_VellaTecAndroidApp/Resources/Resource.designer.cs from the Resources folder, as aapt
+"""Regenerates VellaTec.AndroidApp/Resources/Resource.designer.cs from the Resources folder, as aapt
 would: one const int per resource, sorted, id = 0x7f <type byte> <index>.
 
-Usage: python3 gen_resource.py [path/to/001_VellaTecAndroidApp]   (default: the folder of this script)
+Usage: python3 gen_resource.py [path/to/VellaTec.AndroidApp]   (default: the folder of this script)
 Scans: drawable*/ mipmap*/ (file names), layout/ menu/ xml/ (file names), @+id/ in every .xml file,
 values*/*.xml (string, string-array, color, style, attr, dimen, bool, integer, plurals, <item type=...>).
 Afterwards lists every Resource.<Type>.<name> used in src/ that the class lacks (exit code 1 if any).
